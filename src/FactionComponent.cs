@@ -1,0 +1,66 @@
+using UnityEngine;
+
+public class FactionComponent : MonoBehaviour {
+    [HideInInspector] public int boatId = -1;
+    [HideInInspector] public int playerIndex = -1;
+    public Transform meshParent;
+
+    private Renderer boatRenderer;
+    private bool usingDefaultMaterial = true;
+
+    public FactionSkinSelection factionSkin { get; private set; }
+
+    public Faction Faction {
+        get {
+            return this.factionSkin.faction; 
+        }
+    }
+
+    public Renderer BoatRenderer {
+        get { return this.boatRenderer; }
+    }
+
+    public bool UsingDefaultMaterial {
+        get {
+            return this.usingDefaultMaterial;
+        }
+    }
+
+
+
+    public void SetFaction(FactionSkinSelection faction) {
+        this.factionSkin = faction;
+        GameObject obj = Instantiate(faction.skin.meshPrefab) as GameObject;
+        obj.transform.parent = this.meshParent;
+        obj.transform.localPosition = Vector3.zero;
+        obj.transform.localScale = Vector3.one;
+        obj.transform.localRotation = Quaternion.identity;
+
+        // Uses the first renderer found, including inactive ones; the prefab must have at least
+        // one.
+        this.boatRenderer = obj.GetComponentsInChildren<Renderer>(true)[0];
+        this.ApplyDefaultMaterial();
+    }
+
+    public void ApplyDefaultMaterial() {
+        // Restores the prefab's shared material, so the instance stops using its own copy.
+        this.boatRenderer.sharedMaterial = this.factionSkin.skin.meshPrefab.GetComponentsInChildren<Renderer>(true)[0].sharedMaterial;
+        this.usingDefaultMaterial = true;
+    }
+
+    public Material OverrideMaterial(Material newMat) {
+        this.usingDefaultMaterial = false;
+
+        // Reading .material gives this renderer its own copy, so the texture can be carried over
+        // without touching other boats.
+        Material oldMat = this.boatRenderer.material;
+        this.boatRenderer.material = newMat;
+        this.boatRenderer.material.mainTexture = oldMat.mainTexture;
+
+        return this.boatRenderer.material;
+    }
+}
+
+public class FactionComponentUI : MonoBehaviour {
+    public FactionSkinSelection factionSkin = new FactionSkinSelection();
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+
+public class NewsUnreadIndicator : MonoBehaviour {
+  public UISprite sprite;
+  
+  /// <summary>
+  /// Subscribed in Awake and removed in OnDestroy so a destroyed indicator gets no events.
+  /// </summary>
+  private void Awake() {
+    Server.onNewsReceived += OnNewsReceived;
+    Server.onNewsRead += OnNewsRead;
+    
+    // Hidden until a news event arrives, even if unread news already exists.
+    sprite.enabled = false;
+  }
+  
+  private void OnDestroy() {
+    Server.onNewsReceived -= OnNewsReceived;
+    Server.onNewsRead -= OnNewsRead;
+  }
+  
+  private void OnNewsReceived() {
+    UpdateState();
+  }
+  
+  private void OnNewsRead() {
+    UpdateState();
+  }
+  
+  private void UpdateState() {
+    sprite.enabled = Server.LastNewsItem > Server.LastReadNewsItem;
+  }
+}

@@ -1,0 +1,177 @@
+using System;
+using UnityEngine;
+
+/*
+ * Helper class for Rate App Prompt.
+ */
+public class RateAppHelper {
+	public static string RateAppLink {
+		get {
+			return "market://details?id=com.calvevan.eotw";
+		}
+	}
+
+	public static string UpgradeAppLink {
+		get {
+			return RateAppLink;
+		}
+	}
+
+  // Device specific section.
+  public static bool RequiresRatingPerVersion {
+    get {
+      return false;
+    }
+  }
+
+  // Backend specific sections.
+  static string VersionRatedPrefsKey {
+    get {
+      // Keys that include the build version reset the rating state, the first-launch date and the
+      // game count after each update.
+      return "version_rated_" + BuildInfo.BuildVersion;
+    }
+  }
+
+  static string VersionFirstLaunchPrefsKey {
+    get {
+      return "version_first_launch_" + BuildInfo.BuildVersion;
+    }
+  }
+
+  // General Backend.
+  static string AnyVersionRatedPrefsKey {
+    get {
+      return "version_rated_any";
+    }
+  }
+
+  // Check to see if the user has rated before.
+  public static bool HasUserRatedThisVerion {
+    get {
+      // A missing key reads as 0, meaning not rated.
+      return PlayerPrefs.GetInt(VersionRatedPrefsKey, 0) != 0;      
+    }
+    set {
+      int flag = value ? 1 : 0;
+      PlayerPrefs.SetInt(VersionRatedPrefsKey, flag);
+      PlayerPrefs.Save();
+    }
+  }
+
+  public static bool HasUserRatedAnyVerion {
+    get {
+      return PlayerPrefs.GetInt(AnyVersionRatedPrefsKey, 0) != 0;      
+    }
+    set {
+      int flag = value ? 1 : 0;
+      PlayerPrefs.SetInt(AnyVersionRatedPrefsKey, flag);
+      PlayerPrefs.Save();
+    }
+  }
+
+  static string VersionNumGamesPlayedPrefsKey {
+    get {
+      return "app_rate_num_games_" + BuildInfo.BuildVersion;
+    }
+  }
+
+  public static int NumGamesPlayedThisVersion {
+    get {
+      return PlayerPrefs.GetInt(VersionNumGamesPlayedPrefsKey, 0);
+    }
+    set {
+      PlayerPrefs.SetInt(VersionNumGamesPlayedPrefsKey, value);
+      PlayerPrefs.Save();
+    }
+  }
+
+  static double DaysSinceFirstLaunchThisVersion {
+    get {
+      string firstLaunchString = PlayerPrefs.GetString(VersionFirstLaunchPrefsKey);
+      if (!string.IsNullOrEmpty(firstLaunchString)) {
+        // The date is stored and parsed with DateTime's default string format, so it needs the
+        // same culture for both.
+        DateTime firstDate = DateTime.Parse(firstLaunchString);
+        return DateTime.Now.Subtract(firstDate).TotalDays;
+      } 
+
+      return 0.0;
+    }
+  }
+
+  public static void Init() {
+    // Only the first launch of each version is recorded. Without Init the elapsed-days check
+    // always returns 0.
+    if (!PlayerPrefs.HasKey(VersionFirstLaunchPrefsKey)) {
+      var time = DateTime.Now;
+      PlayerPrefs.SetString(VersionFirstLaunchPrefsKey, time.ToString());
+      PlayerPrefs.Save();
+    }
+  }
+
+  static bool ShouldShowPrompt() {
+    // Make sure we have an Internet connection.
+    if (Application.internetReachability == NetworkReachability.NotReachable) {
+      return false;
+    }
+
+    // Don't show if user has rated.
+    if (RequiresRatingPerVersion) {
+      if (HasUserRatedThisVerion) {
+        return false;
+      }
+    } else if (HasUserRatedAnyVerion) {
+      return false;
+    }
+
+    // If games played is less than 2.
+    if (NumGamesPlayedThisVersion < 2) {
+      return false;
+    }
+
+    // If the app has been first launched for less than a day.
+    if (DaysSinceFirstLaunchThisVersion < 1.0) {
+     return false;
+    }
+
+    // Otherwise show.
+    return true;
+  }
+
+  // Checks whether to show or not.
+  public static void CheckShowPrompt() {
+    if (ShouldShowPrompt()) {
+      ShowPrompt();
+    }
+  }
+
+  private static void ShowPrompt() {
+    // Players who rated an earlier version get the wording about updating.
+    if (!HasUserRatedAnyVerion) {
+      MessageBox.Create(
+        "Ahoy!", 
+        "Now that you've reached the Edge of the World, take a second and tell the world what it's like!\n\nRate the game?",
+        MessageBox.MessageBoxStyle.RateGame, 
+        new MessageBox.MBCallback(MessageBoxCallback));      
+      
+    } else {
+      MessageBox.Create(
+        "Ahoy!", 
+        "You've updated! Now that you've reached the Edge of the World, take a second and tell the world what it's like!\n\nRate this version of the game?",
+        MessageBox.MessageBoxStyle.RateGame, 
+        new MessageBox.MBCallback(MessageBoxCallback));
+    }
+  }
+
+  static void MessageBoxCallback(int option) {
+    // Any button counts as rated, so the prompt is never shown again. Only option 0 opens the
+    // store.
+    HasUserRatedThisVerion = true;
+    HasUserRatedAnyVerion = true;
+    if (option == 0) {  // Yes option.
+      Application.OpenURL(RateAppLink);
+    }
+  }
+
+}
