@@ -109,9 +109,3 @@ public class FactionSkin : PurchasableBaseDefinition
 		return "skin_";
 	}
 }
-
-public class FactionSkinSelection
-{
-    public Faction faction;
-    public FactionSkin skin;
-}

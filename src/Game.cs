@@ -163,7 +163,7 @@ public class Game : MonoBehaviour
 		Resources.UnloadUnusedAssets();
 	}
 	
-	public static void HideGame(bool isImportant)
+	public static void HideGame(bool isImportant = false)
 	{
 		if( !isImportant )
 			instance.StartCoroutine( instance.CheckShowRatePrompt() );

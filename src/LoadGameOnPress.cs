@@ -22,7 +22,7 @@ public class LoadGameOnPress : MonoBehaviour
 			return;
 		}
 		
-		if ( Type == Game.GameType.Local )
+		if ( Type == Game.GameType.SinglePlayer )
 		{
 			if ( Server.IsLoggedIn )
 			{
@@ -42,7 +42,7 @@ public class LoadGameOnPress : MonoBehaviour
             Game.BringUpGameForPlay( Type, settings );
 			// Analytics are posted only for games actually started, not when selection is
 			// cancelled.
-			AnalyticsHelper.PostCreateGameAnalytics( Type, settings );
+			AnalyticsHelper.PostCreateGameAnalytics( Type, settings, "local" );
 		}
 	}
 }

@@ -19,7 +19,7 @@ public class LoadingScreen : MonoBehaviour
     /// <summary>
     /// Does nothing before a loading screen has woken; each call cancels an unfinished fade.
     /// </summary>
-    public static void Show( bool show, float fadeTime )
+    public static void Show( bool show, float fadeTime = 0.5f )
     {
         if( instance == null )
         {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ConfigData;
 
 public class MenuTransitionNewGameOnline : MenuTransition
 {

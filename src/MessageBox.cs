@@ -23,6 +23,10 @@ public class MessageBox : DialogBase
 		RetryCancel,
 	}
 	
+	/// <summary>The option index each button sends: Yes, Ok and Retry send 0; No and Cancel send 1.</summary>
+	public enum MBButton { Yes = 0, Ok = 0, Retry = 0, No = 1, Cancel = 1 }
+	public enum MessageBoxOption { Yes = 0, Ok = 0, Retry = 0, No = 1, Cancel = 1 }
+	
 	public delegate void MBCallback(int optionSelected);
 	private MBCallback Callback;
 
@@ -54,7 +58,7 @@ public class MessageBox : DialogBase
 		instance = this;
 	}
 	
-	public static void Create(string title, string body, MessageBoxStyle style, MBCallback callback)
+	public static void Create(string title, string body, MessageBoxStyle style = MessageBoxStyle.Ok, MBCallback callback = null)
 	{
 		// The callback is set before showing; a second Create before a click replaces the first
 		// callback, which then never fires.

@@ -83,7 +83,7 @@ public class PowerupSelectPage : MonoBehaviour
 			{
 				callback(gameSettings, false);
 			}
-			else if (gameType == Game.GameType.Computer)
+			else if (gameType == Game.GameType.SinglePlayer)
 			{
 				// For games against the computer, the computer gets a random faction. It gets a
 				// random power only if the player took one.

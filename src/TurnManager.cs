@@ -185,14 +185,14 @@ public class TurnManager : MonoBehaviour {
             yield return null;
         }
 
-        yield return StartCoroutine(this.boatManager.PeriodicCheckStopped(checkForShip: false));
+        yield return StartCoroutine(this.boatManager.PeriodicCheckStopped(forceStop: false));
         // A redo set during these waits skips the settle check and voice lines below.
         while (this.powerupManager.ShouldWaitToFinishTurn) {
             yield return null;
         }
 
         if (this.redoPowerup == null) {
-            yield return StartCoroutine(this.boatManager.PeriodicCheckStopped(checkForShip: true));
+            yield return StartCoroutine(this.boatManager.PeriodicCheckStopped(forceStop: true));
 
             // Score swings of 9 or more this round trigger the announcer and a 2 second pause.
             if (scoreManager.ScoreChangeThisRound >= 9) {

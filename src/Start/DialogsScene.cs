@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class DialogsScene
+{
+	public static void Build()
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class GameLevelScene
+{
+	public static void Build()
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class GameResources
+{
+	public static void Register()
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class MenuScene
+{
+	public static void Build()
+	{
+	}
+}
