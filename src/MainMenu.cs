@@ -78,6 +78,7 @@ public class MainMenu : MonoBehaviour {
 	void Init () {
 		//name the root game object so the game peristent manager knows what to do
 		gameObject.name = "MainMenu";
+		GamesList = DefaultPanel.GetComponentsInChildren<OnlineGamesList>(true)[0];
 
 		TweenIn = gameObject.AddComponent<UIButtonTween>();
 		TweenOut = gameObject.AddComponent<UIButtonTween>();
@@ -228,7 +229,7 @@ public class MainMenu : MonoBehaviour {
 	}
 
 	public static void TransitionToProfilePanel() {
-		instance.InternalTransition(instance.DefaultPanel);
+		instance.InternalTransition(instance.ProfilePanel);
 	}
 
 	public static void TransitionToNewGamePanel() {

@@ -11,15 +11,16 @@ public class PlayerSession
 {
 	/// <summary>Frames run after each command, so its effects show.</summary>
 	public const int FramesAfterCommand = 10;
+	/// <summary>Seconds the boot runs (levels load, the loading screen fades) before commands are taken.</summary>
+	public const float BootSeconds = 3f;
 
 	/// <summary>Loads the game's first scene and runs until the boot has settled.</summary>
 	public static PlayerSession Boot()
 	{
 		GameStart.Register();
 		Engine.LoadLevelNow(GameStart.FirstScene);
-		PlayerSession session = new PlayerSession();
-		session.Frames(FramesAfterCommand);
-		return session;
+		Engine.Run(BootSeconds);
+		return new PlayerSession();
 	}
 
 	public void Quit()
@@ -148,7 +149,8 @@ public class PlayerSession
 		for (Transform t = w.transform; t != null; t = t.parent)
 		{
 			UIPanel panel = t.GetComponent<UIPanel>();
-			if (panel != null && !panel.enabled) return false;
+			Camera camera = t.GetComponent<Camera>();
+			if ((panel != null && !panel.enabled) || (camera != null && !camera.enabled)) return false;
 		}
 		return true;
 	}
