@@ -61,7 +61,8 @@ public sealed class GameHarness : IDisposable
 
 /// <summary>
 /// The game keeps state in static fields, which a new app start begins without: their values are
-/// taken once before any test runs and put back before each start.
+/// taken once, after the static constructors and before any test runs, and put back before each
+/// start.
 /// </summary>
 static class StaticState
 {
@@ -99,6 +100,8 @@ static class StaticState
 		if (initial == null)
 		{
 			initial = new List<(FieldInfo, object)>();
+			foreach (Type t in Types())
+				System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
 			foreach (Type t in Types())
 				foreach (FieldInfo f in t.GetFields(Statics))
 					if (!f.IsLiteral && !f.IsInitOnly) initial.Add((f, Copy(f.GetValue(null))));

@@ -53,6 +53,7 @@ public class PlayerSession
 						string text = space < 0 ? "" : rest.Substring(space + 1);
 						UIInput input = Find(path).GetComponent<UIInput>();
 						if (input == null) return "no input at " + path + "\n";
+						input.text = "";
 						input.Type(text);
 						break;
 					}
