@@ -1,11 +1,20 @@
 using UnityEngine;
 
 /// <summary>
-/// Dialog shell that needs no setup; opened and closed by dialog type.
+/// The avatar picker: Init lays out an item for each unlocked avatar; opened and closed by dialog type.
 /// </summary>
 public class AvatarSelectDialog : DialogBase {
+    public GameObject itemPrefab;
+    public Transform itemParent;
 
     public override void Init() {
+        foreach (AvatarDefinition avatar in AvatarList.GetUnlockedAvatars()) {
+            GameObject item = Instantiate(itemPrefab) as GameObject;
+            item.name = avatar.KeyName;
+            item.transform.parent = itemParent;
+            item.transform.localPosition = Vector3.zero;
+            item.GetComponent<AvatarItem>().LayoutForAvatar(avatar);
+        }
     }
   
   /// <summary>

@@ -30,6 +30,7 @@ public class ProfileDisplay : MonoBehaviour
 		Currency.countChangedDelegate += OnCurrencyCountChanged;
 		// Called directly because the change event does not fire for the balance already held.
 		OnCurrencyCountChanged(Currency.Count);
+		labelPlayerName.text = Server.IsLoggedIn ? Server.localUser.username : string.Empty;
 
 		avatarIcon.enabled = true;
 		UpdateAvatar();

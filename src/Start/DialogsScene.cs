@@ -150,9 +150,8 @@ public static class DialogsScene
 	}
 
 	/// <summary>
-	/// One AvatarItem from the item prefab for each avatar of the AvatarList, laid out for its avatar
-	/// here (nothing in the game's code lays them out); a click selects an owned one, or offers a
-	/// locked one for coins.
+	/// The item prefab and the grid that the dialog's Init fills with an AvatarItem for each unlocked
+	/// avatar; a click selects an owned one, or offers a locked one for coins.
 	/// </summary>
 	static AvatarSelectDialog AvatarPanel(GameObject cameraObject)
 	{
@@ -160,19 +159,11 @@ public static class DialogsScene
 		AvatarSelectDialog avatars = panel.AddComponent<AvatarSelectDialog>();
 		Text(panel, "Title", "CHOOSE YOUR AVATAR", 0f, 270f, 44f);
 
-		GameObject grid = SceneBuilder.Child(panel, "Avatars");
-		GameObject itemPrefab = Engine.Prefab(AvatarItemPrefab);
-		const int Columns = 5;
-		int index = 0;
-		foreach (AvatarDefinition avatar in AvatarList.Avatars)
-		{
-			GameObject go = (GameObject)Object.Instantiate(itemPrefab);
-			go.name = avatar.KeyName;
-			go.transform.parent = grid.transform;
-			go.transform.localPosition = new Vector3(-300f + 150f * (index % Columns), 170f - 150f * (index / Columns), 0f);
-			go.GetComponent<AvatarItem>().LayoutForAvatar(avatar);
-			index++;
-		}
+		UITable grid = SceneBuilder.Child<UITable>(panel, "Avatars");
+		grid.transform.localPosition = new Vector3(-375f, 245f, 0f);
+		grid.columns = 5;
+		avatars.itemParent = grid.transform;
+		avatars.itemPrefab = Engine.Prefab(AvatarItemPrefab);
 
 		CloseButton(panel, Dialog.DialogType.AvatarSelect, -270f);
 		return avatars;

@@ -1,5 +1,5 @@
 // The game's server stand-in: the console program. Serves on 127.0.0.1 until Ctrl+C or SIGTERM.
-//   dotnet run --project stubs/GameServer -- --port 8080 [--version 1.1.0] [--force-update] [--starting-coins 500]
+//   dotnet run --project stubs/GameServer -- --port 8080 [--version 1.1.0] [--force-update] [--starting-coins 500] [--news news.json]
 using System;
 using System.Globalization;
 using System.Runtime.InteropServices;
@@ -32,6 +32,17 @@ namespace GameServer
 						if (!int.TryParse(next, NumberStyles.None, CultureInfo.InvariantCulture, out options.StartingCoins)) return Usage();
 						i++;
 						break;
+					case "--news":
+						if (string.IsNullOrEmpty(next)) return Usage();
+						try {
+							options.News = Catalog.ReadNews(next);
+						}
+						catch (Exception e) {
+							Console.Error.WriteLine("could not read the news file " + next + ": " + e.Message);
+							return 2;
+						}
+						i++;
+						break;
 					default:
 						return Usage();
 				}
@@ -50,7 +61,7 @@ namespace GameServer
 
 		static int Usage()
 		{
-			Console.Error.WriteLine("usage: GameServer [--port N] [--version X.Y.Z] [--force-update] [--starting-coins N]");
+			Console.Error.WriteLine("usage: GameServer [--port N] [--version X.Y.Z] [--force-update] [--starting-coins N] [--news FILE]");
 			return 2;
 		}
 	}

@@ -36,9 +36,19 @@ namespace GameServer
 		public TextWriter Log = Console.Out;
 		public Dictionary<string, int> Consumables = Catalog.DefaultConsumables();
 		public Dictionary<string, int> NonConsumables = Catalog.DefaultNonConsumables();
+		/// <summary>The news entries, oldest first; entries added while the server runs are served from then on.</summary>
+		public List<NewsItem> News = new List<NewsItem>();
 	}
 
-	/// <summary>The fixed configuration the server hands out: store prices, game limits and news.</summary>
+	/// <summary>One news entry; its id is its place in GameServerOptions.News, counted from 1.</summary>
+	public class NewsItem
+	{
+		public string Title = string.Empty, Description = string.Empty, Align = string.Empty;
+		public string Timestamp = Json.Time(DateTime.UtcNow);
+		public int FontSize;
+	}
+
+	/// <summary>The configuration the server hands out: store prices, game limits and news.</summary>
 	public static class Catalog
 	{
 		public const string CoinDoubler = "com.calvevan.eotw.coin_doubler";
@@ -60,21 +70,32 @@ namespace GameServer
 			};
 		}
 
-		/// <summary>The news list, newest first.</summary>
-		public static JsonArray News()
+		/// <summary>The news list, newest (highest id) first.</summary>
+		public static JsonArray News(List<NewsItem> news)
 		{
-			return new JsonArray(
-				NewsItem("3", "Play Online", "Challenge a friend by nickname or email, or let us find you a random opponent from the NEW GAME button.", "2015-06-01T12:00:00.000Z", "left", 0),
-				NewsItem("2", "Coin Doubler", "Players with the Coin Doubler earn twice the coins at the end of every match.", "2015-05-15T12:00:00.000Z", "left", 0),
-				NewsItem("1", "Welcome!", "Welcome to Edge of the World. Launch your boats, knock your rival's off the scoring zones and be the first to 21 points.", "2015-05-01T12:00:00.000Z", "center", 0));
+			JsonArray array = new JsonArray();
+			for (int i = news.Count - 1; i >= 0; i--) {
+				NewsItem n = news[i];
+				array.Add(new JsonObject {
+					["_id"] = (i + 1).ToString(), ["title"] = n.Title, ["description"] = n.Description,
+					["timestamp"] = n.Timestamp, ["align"] = n.Align, ["fontSize"] = n.FontSize,
+				});
+			}
+			return array;
 		}
 
-		static JsonObject NewsItem(string id, string title, string description, string timestamp, string align, int fontSize)
+		/// <summary>News from a JSON array of {title, description, timestamp?, align?, fontSize?}, oldest first.</summary>
+		public static List<NewsItem> ReadNews(string path)
 		{
-			return new JsonObject {
-				["_id"] = id, ["title"] = title, ["description"] = description,
-				["timestamp"] = timestamp, ["align"] = align, ["fontSize"] = fontSize,
-			};
+			List<NewsItem> news = new List<NewsItem>();
+			foreach (JsonNode node in JsonNode.Parse(File.ReadAllText(path)).AsArray()) {
+				JsonObject o = node.AsObject();
+				NewsItem n = new NewsItem { Title = Json.Str(o, "title") ?? string.Empty, Description = Json.Str(o, "description") ?? string.Empty,
+					Align = Json.Str(o, "align") ?? string.Empty, FontSize = Json.Int(o, "fontSize", 0) };
+				n.Timestamp = Json.Str(o, "timestamp") ?? n.Timestamp;
+				news.Add(n);
+			}
+			return news;
 		}
 	}
 
@@ -197,7 +218,7 @@ namespace GameServer
 					return Ok(GameJson(Acknowledge(FindGame(arg, me), me)));
 				}
 				case "GET gamedata": return Ok(GameData());
-				case "GET news": return Ok(Catalog.News());
+				case "GET news": return Ok(Catalog.News(options.News));
 				case "GET version": return Ok(VersionData(obj));
 			}
 			throw new ApiError(404, "Not found.");
