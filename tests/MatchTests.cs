@@ -16,21 +16,24 @@ public class MatchTests
 	}
 
 	/// <summary>
-	/// Waits until the human's boat is ready at rest on screen, then pulls it back by the given
+	/// Waits until the human's boat is ready and still on screen, then pulls it back by the given
 	/// pixels and lets go after the meter's perfect time; false when the match ended first.
 	/// </summary>
 	static bool Launch(GameHarness game, int pull, float seconds = 0.78f)
 	{
-		for (int i = 0; i < 120; i++)
+		string last = null;
+		for (int i = 0; i < 240; i++)
 		{
 			if (game.Screen().Contains("GameUI/GameOver/Result")) return false;
-			string[] at = game.Do("where Controls(Clone)").Split(' ');
-			if (at.Length == 2 && float.Parse(at[1], CultureInfo.InvariantCulture) < UnityEngine.Screen.height)
+			string where = game.Do("where Controls(Clone)");
+			string[] at = where.Split(' ');
+			if (where == last && at.Length == 2 && float.Parse(at[1], CultureInfo.InvariantCulture) is float y && y > 0 && y < UnityEngine.Screen.height)
 			{
-				game.Do(string.Format("drag {0} {1} {0} {2} {3}", at[0], at[1].Trim(), float.Parse(at[1]) - pull, seconds));
+				game.Do(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {0} {2} {3}", at[0], y, y - pull, seconds));
 				return true;
 			}
-			game.Do("wait 1");
+			last = where;
+			game.Do("wait 0.5");
 		}
 		throw new Xunit.Sdk.XunitException("no turn came:\n" + game.Screen());
 	}
