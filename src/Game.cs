@@ -171,12 +171,10 @@ public class Game : MonoBehaviour
 		instance.StartCoroutine( instance.InternalHideGame() );
 	}
 	
-	/// <summary>
-	/// This only waits; it has no other effect.
-	/// </summary>
 	private IEnumerator CheckShowRatePrompt()
 	{
 		yield return new WaitForSeconds(0.25f);
+		RateAppHelper.CheckShowPrompt();
 	}
 	
 	private IEnumerator InternalHideGame()

@@ -46,6 +46,8 @@ public class PreloadGame : MonoBehaviour
 		
 		// once-only checks
 		bool hasPlayed = CheckAndSetHasPlayed();
+		AnalyticsHelper.SessionStart(false, !hasPlayed);
+		RateAppHelper.Init();
 
 		Server.OnPreLoad( !hasPlayed );
 		PushNotificationManager.Init();

@@ -329,8 +329,16 @@ public class Server : MonoBehaviour
 			if (status != HTTP_OK)
 				return;
 			versionData = JsonHelper.ToObject<ServerVersionData>(text);
-			CheckNewVersionAvailable();
+			Instance.StartCoroutine(CheckNewVersionWhenDialogsLoaded());
 		});
+	}
+
+	/// <summary>The answer can come before the dialogs level has loaded, and the message box needs it.</summary>
+	private static IEnumerator CheckNewVersionWhenDialogsLoaded()
+	{
+		while (!Dialog.IsLoaded)
+			yield return null;
+		CheckNewVersionAvailable();
 	}
 
 	/// <summary>
