@@ -1,0 +1,130 @@
+using System.Globalization;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The tutorial match on the real scenes: intro, the move, launch and power steps, and No.</summary>
+public class TutorialTests
+{
+	const string Banner = "GameUI/Tutorial/StatusBanner/Label: ";
+	const string TryAgain = Banner + "Try Again!";
+	const string PowerStep = Banner + "After stopping, your active power is available";
+
+	/// <summary>START, then the intro camera runs until the question is asked.</summary>
+	static void PlayIntro(GameHarness game)
+	{
+		Assert.Contains("GameUI/Tutorial/StartButton/Label: START", game.Screen());
+		game.Do("click StartButton", "wait 6");
+		Assert.Contains(Banner + @"Welcome to the\nEdge of the World!\n\nWould you like to learn how to play?", game.Screen());
+	}
+
+	/// <summary>Yes, then the move step by dragging sideways, up to the launch step.</summary>
+	static void ReachLaunchStep(GameHarness game)
+	{
+		PlayIntro(game);
+		game.Do("click YesNoButtons/Yes", "wait 2");
+		Assert.Contains(Banner + "Well then let's get you started with the basics.", game.Screen());
+		Assert.Contains("GameUI/Tutorial/Prompts/MovePrompt", game.Screen());
+		game.Do("drag 300 200 600 200", "wait 4");
+		Assert.Contains(Banner + "To launch, pull the ship back and let go when the two moving circles meet.", game.Screen());
+	}
+
+	/// <summary>Waits until the boat is ready and still, then pulls it back by the given pixels.</summary>
+	static void Launch(GameHarness game, int pull)
+	{
+		string last = null;
+		for (int i = 0; i < 120; i++)
+		{
+			string where = game.Do("where Controls(Clone)");
+			string[] at = where.Split(' ');
+			if (where == last && at.Length == 2 && float.Parse(at[1], CultureInfo.InvariantCulture) is float y && y > 0 && y < Screen.height)
+			{
+				game.Do(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {0} {2} 0.78", at[0], y, y - pull));
+				return;
+			}
+			last = where;
+			game.Do("wait 0.5");
+		}
+		throw new Xunit.Sdk.XunitException("no launch step:\n" + game.Screen());
+	}
+
+	/// <summary>Waits up to the given seconds for a text on screen.</summary>
+	static bool WaitFor(GameHarness game, string text, int seconds)
+	{
+		for (int i = 0; i < seconds && !game.Screen().Contains(text); i++) game.Do("wait 1");
+		return game.Screen().Contains(text);
+	}
+
+	[Fact]
+	public void TheFirstStartTeachesMoveLaunchAndPowerAndRedoesAMissedLaunch()
+	{
+		using (GameHarness game = new GameHarness())
+		{
+			ReachLaunchStep(game.Start());
+			Launch(game, 160);
+			Assert.True(WaitFor(game, TryAgain, 15));
+			Assert.Equal(0, TurnManager.instance.turnIndex);
+
+			Launch(game, 110);
+			Assert.True(WaitFor(game, PowerStep, 20));
+			Assert.DoesNotContain(TryAgain, game.Screen());
+			game.Do("click P1Power2", "wait 2");
+			Assert.Contains(Banner + "Nice! Your ship is anchored in place!", game.Screen());
+			game.Do("click NextButton", "wait 2");
+			Assert.Contains(Banner + "Both your score and your opponent's score are displayed at the top.", game.Screen());
+			game.Do("click NextButton", "wait 2");
+			Assert.Contains(Banner + "That's it!", game.Screen());
+			game.Do("click NextButton", "wait 2");
+			Assert.Contains("MainMenu/ProfilePanel/Heading: PROFILE", game.Screen());
+			Assert.DoesNotContain("GameUI/", game.Screen());
+			Assert.Contains(game.Log, l => l.Contains("tutorial_launch_finish {num_tries=2"));
+			Assert.Empty(game.Exceptions());
+		}
+	}
+
+	[Fact]
+	public void ALaunchStoppingShortIsRedoneAndOneScoringOneIsKept()
+	{
+		using (GameHarness game = new GameHarness())
+		{
+			ReachLaunchStep(game.Start());
+			Launch(game, 52);
+			GameObject boat = TurnManager.instance.lastSpawnedBoat;
+			for (int i = 0; i < 40 && !boat.GetComponent<StopDetect>().HasStoppedSinceLaunch; i++) game.Do("wait 0.25");
+			// It stops on the water, short of the zones.
+			Assert.False(boat.GetComponent<FallDetect>().HasTriggeredFall);
+			Assert.Equal(0, boat.GetComponent<ScoreComponent>().Score);
+			Assert.True(WaitFor(game, TryAgain, 15));
+			Assert.Equal(0, TurnManager.instance.turnIndex);
+
+			Launch(game, 60);
+			Assert.True(WaitFor(game, PowerStep, 20));
+			Assert.Equal(1, TurnManager.instance.lastSpawnedBoat.GetComponent<ScoreComponent>().Score);
+			// The turn ends once the power is used: it counts and is not played again.
+			game.Do("click P1Power2", "wait 3");
+			Assert.DoesNotContain(TryAgain, game.Screen());
+			Assert.Contains("GameUI/HUD/Scoreboard/P1/Score: 1\n", game.Screen());
+			Assert.Equal(1, TurnManager.instance.turnIndex);
+			Assert.Empty(game.Exceptions());
+		}
+	}
+
+	[Fact]
+	public void NoFromTheNewGameTabReturnsToTheMenuWithTheGameReadyForPlay()
+	{
+		using (GameHarness game = new GameHarness())
+		{
+			game.Start().Start().Do("click GamesPanel/NewGame", "click NewGamePanel/Tutorial", "wait 1");
+			PlayIntro(game);
+			game.Do("click YesNoButtons/No", "wait 2");
+			string screen = game.Screen();
+			Assert.Contains("MainMenu/ProfilePanel/Heading: PROFILE", screen);
+			Assert.DoesNotContain("GameUI/", screen);
+			Assert.False(Game.GameVisible);
+			// The next match needs its controls and camera back.
+			Assert.False(Game.Paused);
+			Assert.True(Game.MainGameCamera.enabled);
+			Assert.Contains(game.Log, l => l.Contains("tutorial_start {click_yes=False}"));
+			Assert.Empty(game.Exceptions());
+		}
+	}
+}
