@@ -8,8 +8,9 @@ public class TreasuresPage : MainNavPage
 	public GameObject restorePurchasesPrefab;
 
 	/// <summary>
-	/// Each name gets a two-digit prefix: "00" for the info row, then "01", "02" and so on. This
-	/// keeps the names in list order. Hidden treasures do not use up a number.
+	/// Each name gets a two-digit prefix: "00" for the info row, then "01", "02" and so on, the
+	/// restore purchases row last. This keeps the names in list order. Hidden treasures do not use
+	/// up a number.
 	/// </summary>
 	public override void OnPreLoad()
 	{
@@ -26,6 +27,7 @@ public class TreasuresPage : MainNavPage
 			TreasuresPageItem item = go.GetComponent<TreasuresPageItem>();
 			item.LayoutForTreasure(treasure);
 		}
+		SpawnPrefab(restorePurchasesPrefab, order.ToString("00"));
 
 		table.Reposition();
 		// The page is built hidden and shown later.

@@ -98,6 +98,7 @@ public static partial class MenuScene
 		skins.skinNameLabel = SceneBuilder.Label(skinsObject, "ShipName");
 		skins.iconScrollList = ScrollList(skinsObject, "Ships");
 		skins.iconPrefab = IconPrefab("SkinIcon", false);
+		skins.iconPrefab.AddComponent<ShipIconName>();
 		skins.shipViewParent = SceneBuilder.Child(skinsObject, "ShipView").transform;
 		skins.ownedLabel = SceneBuilder.Label(skinsObject, "Owned");
 		GameObject buy = SceneBuilder.Button(skinsObject, "Buy", "BUY", skinsObject, "OnClickBuy");
@@ -106,6 +107,21 @@ public static partial class MenuScene
 		skins.buyButton = buy;
 		Back(skinsObject, shipsPanel);
 		page.skinPanel = skins;
+	}
+
+	/// <summary>
+	/// Names a ship icon of the ship list after its ship (skin_&lt;id&gt;), so that each icon has a path
+	/// of its own: SkinSelectList's icons are clones of one prefab, given their ship after the clone
+	/// wakes, so the name is taken when the icon is first shown.
+	/// </summary>
+	class ShipIconName : MonoBehaviour
+	{
+		void OnEnable()
+		{
+			FactionComponentUI icon = GetComponent<FactionComponentUI>();
+			if (icon != null && icon.factionSkin.skin != null)
+				gameObject.name = icon.factionSkin.skin.KeyName;
+		}
 	}
 
 	/// <summary>One captain on the ships page: its powers, its price or OWNED, and its ships.</summary>
@@ -149,6 +165,11 @@ public static partial class MenuScene
 		{
 			GameObject root = new GameObject("TreasuresInfo");
 			SceneBuilder.Label(root, "Info", "Spend your coins on treasures, or buy more coins.");
+			// Free coins: the button shows the amount, and the game reports the feature disabled.
+			AddCurrencyOnPress freeCoins = SceneBuilder.Button<AddCurrencyOnPress>(root, "FreeCoins", null);
+			SceneBuilder.Sprite(freeCoins.gameObject, "Coin", "coin");
+			freeCoins.label = SceneBuilder.Label(freeCoins.gameObject, "Amount");
+			freeCoins.amountToAdd = 100;
 			return root;
 		});
 		page.restorePurchasesPrefab = Engine.Prefab(() =>

@@ -58,15 +58,29 @@ namespace GameServer
 
 		// Consumables are keyed by the consumable's object name, non-consumables by prefix plus
 		// serialized name (faction_, skin_, avatar_), as the game looks them up in GlobalGameData.
+		// Every item of the game's data lists (src/Start/GameResources.cs) has a price here.
 		public static Dictionary<string, int> DefaultConsumables()
 		{
-			return new Dictionary<string, int> { { "queens_breath", 50 } };
+			return new Dictionary<string, int> {
+				{ "anchor_silver", 25 }, { "queens_breath", 50 }, { "second_chance", 40 },
+				{ "giant_hull", 30 }, { "spyglass", 20 }, { "blessed_waters", 35 },
+			};
 		}
 
+		// Captains: the unknown one (an opponent not chosen yet) and the starter crew are free, the
+		// others cost the same. Ships: a captain's first ship comes with it, its second costs.
+		// Avatars: the first (the default picture) is free.
 		public static Dictionary<string, int> DefaultNonConsumables()
 		{
 			return new Dictionary<string, int> {
+				{ "faction_unknown", 0 }, { "skin_unknown", 0 },
 				{ "faction_starter", 0 }, { "skin_starter_red", 0 }, { "skin_starter_blue", 0 },
+				{ "faction_pirates", 1000 }, { "skin_pirates_black", 0 }, { "skin_pirates_crimson", 300 },
+				{ "faction_navy", 1000 }, { "skin_navy_blue", 0 }, { "skin_navy_white", 300 },
+				{ "faction_vikings", 1000 }, { "skin_vikings_longship", 0 }, { "skin_vikings_dragon", 300 },
+				{ "faction_phantoms", 1000 }, { "skin_phantoms_grey", 0 }, { "skin_phantoms_green", 300 },
+				{ "avatar_sailor", 0 }, { "avatar_captain", 100 }, { "avatar_pirate", 100 },
+				{ "avatar_mermaid", 150 }, { "avatar_kraken", 200 },
 			};
 		}
 
@@ -142,7 +156,6 @@ namespace GameServer
 	public class Store
 	{
 		const int TurnsPerRound = 8;
-		const int ScoreToWin = 21;
 		static readonly Regex EmailSyntax = new Regex(@"^[a-z0-9._%+-]+@[a-z0-9.-]+\.[a-z]{2,4}$", RegexOptions.IgnoreCase);
 		static readonly Regex NicknameSyntax = new Regex(@"^[A-Za-z0-9_-]{4,14}$");
 
@@ -432,14 +445,6 @@ namespace GameServer
 			}
 		}
 
-		void CheckFreePlay(UserRecord u, string faction, bool isFreePlay)
-		{
-			DateTime next;
-			if (isFreePlay && !string.IsNullOrEmpty(faction) && u.FreePlays.TryGetValue(faction, out next) && next > DateTime.UtcNow) {
-				throw new ApiError(400, "Your free play with this team is not available yet.");
-			}
-		}
-
 		void UseFreePlay(UserRecord u, string faction, bool isFreePlay)
 		{
 			if (isFreePlay && !string.IsNullOrEmpty(faction)) {
@@ -543,7 +548,6 @@ namespace GameServer
 			int cost = Json.Int(body, "cost", 0);
 			bool freePlay = Json.Bool(body, "isFreePlay");
 			CheckActiveGames(me);
-			CheckFreePlay(me, faction, freePlay);
 			Charge(me, cost);
 			UseFreePlay(me, faction, freePlay);
 
@@ -585,7 +589,6 @@ namespace GameServer
 			int cost = Json.Int(body, "cost", 0);
 			bool freePlay = Json.Bool(body, "isFreePlay");
 			CheckActiveGames(me);
-			CheckFreePlay(me, faction, freePlay);
 			Charge(me, cost);
 			UseFreePlay(me, faction, freePlay);
 
@@ -660,7 +663,6 @@ namespace GameServer
 			string faction = Json.Str(body, "selectedFaction");
 			int cost = Json.Int(body, "cost", 0);
 			bool freePlay = Json.Bool(body, "isFreePlay");
-			CheckFreePlay(me, faction, freePlay);
 			Charge(me, cost);
 			UseFreePlay(me, faction, freePlay);
 			g.Accepted = true;
@@ -694,19 +696,12 @@ namespace GameServer
 				if (winner == g.Winner) return g; // sent again after an answer that did not arrive
 				throw new ApiError(400, "This game is already finished.");
 			}
-			if (g.User2 == null || !g.Accepted) {
-				throw new ApiError(400, "This game has not started yet.");
-			}
-			int count = g.Turns.Count;
-			JsonObject last = count > 0 ? g.Turns[count - 1] as JsonObject : null;
-			int score1 = Json.Int(last, "score1", 0), score2 = Json.Int(last, "score2", 0);
-			if (count == 0 || count % TurnsPerRound != 0 || Math.Max(score1, score2) < ScoreToWin || score1 == score2) {
-				throw new ApiError(400, "The game is not over yet.");
-			}
-			if (winner != (score2 > score1 ? 1 : 0)) {
-				throw new ApiError(400, "The winner does not match the scores.");
+			if (g.User2 == null || (winner != 0 && winner != 1)) {
+				throw new ApiError(400, "No winner was given for a game with two players.");
 			}
 
+			// The winner is the one the finishing side's game sends (its scores decide it).
+			int count = g.Turns.Count;
 			g.Winner = winner;
 			g.AcknowledgedFinished = g.SeatOf(me);
 			// Coins as the game shows them at the end: 5 a perfect launch, 25 for a win or 10 for a
