@@ -227,12 +227,16 @@ namespace UnityEngine
 				if (c.enabledActive && !c.started && !c.destroyed) { c.started = true; CallLifecycle(c, "Start"); }
 		}
 
+		/// <summary>
+		/// Calls the method on each component enabled and started when the pass begins; one enabled
+		/// during the pass (e.g. a panel shown by a click) has its first call next frame, so a key
+		/// press that frame reaches it no more.
+		/// </summary>
 		static void ForEachEnabled(string name)
 		{
-			foreach (Component c in live.ToArray())
+			foreach (Component c in live.FindAll(c => c.enabledActive && c.started))
 			{
 				if (!c.enabledActive || c.destroyed) continue;
-				if (!c.started) continue;
 				MethodInfo m = Method(c.GetType(), name);
 				if (m != null) Call(c, m, null);
 			}
