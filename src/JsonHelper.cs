@@ -62,7 +62,13 @@ public static class JsonHelper {
                 json += ((bool)val) ? "true" : "false";
             }
             else {
-                json += LitJson.JsonMapper.ToJson(val);
+                // An object goes as its public fields, the data it carries: LitJson would also
+                // write its properties, which the client computes (ServerGameInstance's
+                // TimeSinceLastActivityAnalytics throws for a game not yet on the server).
+                Dictionary<string, object> fields = new Dictionary<string, object>();
+                foreach (System.Reflection.FieldInfo field in val.GetType().GetFields())
+                    fields[field.Name] = field.GetValue(val);
+                json += LitJson.JsonMapper.ToJson(fields);
             }
             // Even positions are keys and take a colon, odd ones values and take a comma; the last
             // separator is trimmed below, so an empty array yields just "}".

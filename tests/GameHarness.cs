@@ -17,21 +17,33 @@ public sealed class GameHarness : IDisposable
 	public readonly string DataDir;
 	public PlayerSession Session { get; private set; }
 	public readonly List<string> Log = new List<string>();
+	readonly string serverUrl;
+	static GameHarness current;
 
 	public GameHarness(string serverUrl = null)
 	{
 		DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(DataDir);
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
 		// With no server given, requests go to a port that nothing listens on.
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverUrl ?? "http://127.0.0.1:9/");
+		this.serverUrl = serverUrl ?? "http://127.0.0.1:9/";
+		UseThisPlayer();
+	}
+
+	/// <summary>The data folder, server and log are this harness's (two players can take turns in one process).</summary>
+	void UseThisPlayer()
+	{
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverUrl);
 		Debug.Sink = line => Log.Add(line);
 	}
 
 	/// <summary>Starts the game (again), as a player starting the app with the same data folder.</summary>
 	public GameHarness Start()
 	{
-		if (Session != null) Session.Quit();
+		// The player running until now quits first, its PlayerPrefs saved in its own folder.
+		if (current != null && current.Session != null) current.Session.Quit();
+		current = this;
+		UseThisPlayer();
 		Engine.Reset();
 		StaticState.Restore();
 		Log.Clear();
@@ -53,6 +65,7 @@ public sealed class GameHarness : IDisposable
 
 	public void Dispose()
 	{
+		if (current == this) current = null;
 		Engine.Reset();
 		Debug.Sink = line => Console.Error.WriteLine(line);
 		try { Directory.Delete(DataDir, true); } catch (IOException) { }

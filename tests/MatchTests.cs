@@ -19,7 +19,7 @@ public class MatchTests
 	/// Waits until the human's boat is ready and still on screen, then pulls it back by the given
 	/// pixels and lets go after the meter's perfect time; false when the match ended first.
 	/// </summary>
-	static bool Launch(GameHarness game, int pull, float seconds = 0.78f)
+	internal static bool Launch(GameHarness game, int pull, float seconds = 0.78f)
 	{
 		string last = null;
 		for (int i = 0; i < 240; i++)
