@@ -14,6 +14,8 @@ public static partial class GameLevelScene
 {
 	public const int WaterLayer = 4;
 	public const int BoatLayer = 8;
+	/// <summary>The boats' keels: in the project's layer collision matrix they meet the water only.</summary>
+	public const int KeelLayer = 9;
 	const int IgnoreRaycastLayer = 2;
 	const int UILayer = 5;
 
@@ -35,6 +37,9 @@ public static partial class GameLevelScene
 
 	public static void Build()
 	{
+		for (int layer = 0; layer < 32; layer++)
+			if (layer != WaterLayer)
+				Physics.IgnoreLayerCollision(KeelLayer, layer);
 		Transform viewBoard = BuildWorld();
 		BuildGameCamera(viewBoard);
 		BuildHud();
@@ -216,6 +221,8 @@ public static partial class GameLevelScene
 	/// Hull child (it sets its object's rotation each step, so it must not sit on the root, whose
 	/// heading the launch sets), the faction's mesh goes under Hull/Mesh. Gravity is off until a
 	/// launch (LaunchControlsComponent turns it on), so a spawned boat rests at the spawn point.
+	/// The Keel child (layer 9, which meets the water only) keeps a boat on the water while its hull
+	/// box is off: BehaviorInvis disables the hull so other boats pass through the ghost ship.
 	/// </summary>
 	static GameObject BoatPrefab()
 	{
@@ -272,6 +279,9 @@ public static partial class GameLevelScene
 			SceneBuilder.Add<AreaEffectIndicator>(area, a => a.areaEffectRenderer = ring);
 
 			Utility.SetLayerRecursively(boat, BoatLayer);
+			GameObject keel = SceneBuilder.Child(boat, "Keel");
+			keel.layer = KeelLayer;
+			SceneBuilder.Add<BoxCollider>(keel, c => { c.center = new Vector3(0f, 0.25f, 0f); c.size = new Vector3(HullSize.x, 0.5f, HullSize.z); });
 			return boat;
 		});
 	}

@@ -91,7 +91,7 @@ public static partial class GameResources
 			"Heavier ships: they hit harder and are harder to push.",
 			b => { b.mass = 2f; b.particlesCollide = ParticlesPrefab("ParticlesIronHullHit", 0.5f); b.soundCollide = SceneBuilder.Clip("sfx_iron_hull_hit", 0.5f); }));
 		list.Add(Passive<BehaviorAttachComponent>(root, "sea_fog", "Sea Fog",
-			"Enemy ships launched near one of your ships are slowed down.",
+			"Enemy ships launched near one of your ghost ships are slowed down.",
 			b => { b.prefabToAttach = AreaPrefab<PassiveAreaSlow>("AreaSeaFog", PassiveAreaEffect.Relationship.Enemy, 15f, new Color(0.6f, 1f, 0.6f, 0.5f), a => { a.forceInner = 1f; a.forceOuter = 0f; }); }));
 		list.Add(Passive<BehaviorAimIndicator>(root, "spyglass", "Spyglass",
 			"A longer aiming line for every launch.",

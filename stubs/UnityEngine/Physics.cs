@@ -1,4 +1,4 @@
-// Unity engine stand-in: Physics queries and the plain physics step (bodies, ground, body contacts, triggers), layer masks and hit records.
+// Unity engine stand-in: Physics queries and the plain physics step (bodies, ground, body contacts, triggers), the layer collision matrix, layer masks and hit records.
 using System;
 using System.Collections.Generic;
 
@@ -32,6 +32,19 @@ namespace UnityEngine
 			}
 			return found;
 		}
+
+		/// <summary>The layer collision matrix (the project's physics settings): colliders on an ignored pair of layers
+		/// neither touch nor trigger each other.</summary>
+		static readonly bool[,] ignoredLayers = new bool[32, 32];
+
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			ignoredLayers[layer1, layer2] = ignoredLayers[layer2, layer1] = ignore;
+		}
+
+		internal static bool Collides(Collider a, Collider b) { return !ignoredLayers[a.gameObject.layer, b.gameObject.layer]; }
+
+		internal static void ResetLayerCollisions() { Array.Clear(ignoredLayers, 0, ignoredLayers.Length); }
 
 		/// <summary>The colliders on the mask's layers whose bounds reach into the sphere.</summary>
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
@@ -126,6 +139,7 @@ namespace UnityEngine
 		{
 			contacts.Clear(); triggers.Clear();
 			Physics.gravity = Physics.DefaultGravity;
+			Physics.ResetLayerCollisions();
 			Input.Clear();
 			Screen.sleepTimeout = SleepTimeout.SystemSetting;
 		}
@@ -182,6 +196,9 @@ namespace UnityEngine
 
 			RestOnGround(moving, fixedOnes);
 			SolveBodyContacts(moving);
+			// Static ground holds a body that another pushed down into it (a body popping out on top of one
+			// resting on the water): the ground wins, as in Unity's joint solve, and the other keeps rising.
+			RestOnGround(moving, fixedOnes);
 			UpdateTriggers(moving, all);
 			foreach (Rigidbody rb in bodies) rb.EndStep(dt);
 
@@ -201,7 +218,7 @@ namespace UnityEngine
 				if (!Solid(e) || !e.body.IsDynamic || e.body.sleeping) continue;
 				foreach (Entry g in fixedOnes)
 				{
-					if (!Solid(g)) continue;
+					if (!Solid(g) || !Physics.Collides(e.collider, g.collider)) continue;
 					bool touching = Near(e.bounds, g.bounds, Skin);
 					var key = Key(e.collider, g.collider);
 					if (!touching) { contacts.Remove(key); continue; }
@@ -238,7 +255,7 @@ namespace UnityEngine
 				for (int j = i + 1; j < moving.Count; j++)
 				{
 					Entry b = moving[j];
-					if (!Solid(b) || b.body == a.body) continue;
+					if (!Solid(b) || b.body == a.body || !Physics.Collides(a.collider, b.collider)) continue;
 					if (!IsAwake(a.body) && !IsAwake(b.body)) continue;
 					var key = Key(a.collider, b.collider);
 					if (!Near(a.bounds, b.bounds, Skin)) { contacts.Remove(key); continue; }
@@ -321,6 +338,7 @@ namespace UnityEngine
 				{
 					if (a == b || b.body == a.body) continue;
 					if (!a.collider.isTrigger && !b.collider.isTrigger) continue;
+					if (!Physics.Collides(a.collider, b.collider)) continue;
 					// A pair of two bodies is looked at once, from its first side.
 					if (b.body != null && b.collider.GetInstanceID() < a.collider.GetInstanceID()) continue;
 					var key = Key(a.collider, b.collider);
