@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -59,6 +60,31 @@ public sealed class GameHarness : IDisposable
 	}
 
 	public string Screen() { return Session.Screen(); }
+
+	/// <summary>
+	/// A human turn: waits until the boat's controls are still on screen, then pulls the boat back
+	/// by the given pixels and lets go after the meter's perfect time; false when the match ended
+	/// first. beforeDrag runs just before the drag.
+	/// </summary>
+	public bool Launch(int pull, float seconds = 0.78f, Action beforeDrag = null)
+	{
+		string last = null;
+		for (int i = 0; i < 240; i++)
+		{
+			if (Screen().Contains("GameUI/GameOver/Result")) return false;
+			string where = Do("where Controls(Clone)");
+			string[] at = where.Split(' ');
+			if (where == last && at.Length == 2 && float.Parse(at[1], CultureInfo.InvariantCulture) is float y && y > 0 && y < UnityEngine.Screen.height)
+			{
+				beforeDrag?.Invoke();
+				Do(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {0} {2} {3}", at[0], y, y - pull, seconds));
+				return true;
+			}
+			last = where;
+			Do("wait 0.5");
+		}
+		throw new Xunit.Sdk.XunitException("no turn came:\n" + Screen());
+	}
 
 	/// <summary>Exceptions the game's code threw during frames.</summary>
 	public IEnumerable<string> Exceptions() { return Log.FindAll(l => l.StartsWith("Exception:")); }

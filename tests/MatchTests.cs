@@ -15,35 +15,12 @@ public class MatchTests
 		return game;
 	}
 
-	/// <summary>
-	/// Waits until the human's boat is ready and still on screen, then pulls it back by the given
-	/// pixels and lets go after the meter's perfect time; false when the match ended first.
-	/// </summary>
-	internal static bool Launch(GameHarness game, int pull, float seconds = 0.78f)
-	{
-		string last = null;
-		for (int i = 0; i < 240; i++)
-		{
-			if (game.Screen().Contains("GameUI/GameOver/Result")) return false;
-			string where = game.Do("where Controls(Clone)");
-			string[] at = where.Split(' ');
-			if (where == last && at.Length == 2 && float.Parse(at[1], CultureInfo.InvariantCulture) is float y && y > 0 && y < UnityEngine.Screen.height)
-			{
-				game.Do(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {0} {2} {3}", at[0], y, y - pull, seconds));
-				return true;
-			}
-			last = where;
-			game.Do("wait 0.5");
-		}
-		throw new Xunit.Sdk.XunitException("no turn came:\n" + game.Screen());
-	}
-
 	[Fact]
 	public void ALaunchIntoAScoreZoneScoresItsValue()
 	{
 		using (GameHarness game = StartMatch())
 		{
-			Launch(game, 110);
+			game.Launch(110);
 			game.Do("wait 20");
 			Assert.Contains(Score1 + "3\n", game.Screen());
 			Assert.Equal(3, TurnManager.instance.scoreManager.GetScoreForPlayer(true));
@@ -56,7 +33,7 @@ public class MatchTests
 	{
 		using (GameHarness game = StartMatch())
 		{
-			Launch(game, 160);
+			game.Launch(160);
 			GameObject boat = TurnManager.instance.lastSpawnedBoat;
 			game.Do("wait 6");
 			Assert.Contains(Score1 + "0\n", game.Screen());
@@ -72,7 +49,7 @@ public class MatchTests
 	{
 		using (GameHarness game = StartMatch())
 		{
-			while (Launch(game, 118)) { }
+			while (game.Launch(118)) { }
 			ScoreManager scores = TurnManager.instance.scoreManager;
 			Assert.True(scores.ShouldEndGame);
 			Assert.Contains("GameUI/GameOver/Result: " + (scores.WinnerIndex == 0 ? "YOU WIN!" : "YOU LOST..."), game.Screen());

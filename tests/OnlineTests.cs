@@ -47,7 +47,7 @@ public class OnlineTests
 	internal static void Play(GameHarness game)
 	{
 		while (game.Screen().Contains(Replaying)) game.Do("wait 0.5");
-		Assert.True(MatchTests.Launch(game, 118));
+		Assert.True(game.Launch(118));
 	}
 
 	[Fact]

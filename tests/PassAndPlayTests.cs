@@ -12,28 +12,6 @@ public class PassAndPlayTests
 		return game;
 	}
 
-	/// <summary>Waits for the next turn's boat to be still on screen and launches it; false when the match ended.</summary>
-	static bool Launch(GameHarness game, List<string> turns)
-	{
-		string last = null;
-		for (int i = 0; i < 240; i++)
-		{
-			if (game.Screen().Contains("GameUI/GameOver/Result")) return false;
-			string where = game.Do("where Controls(Clone)");
-			string[] at = where.Split(' ');
-			if (where == last && at.Length == 2 && float.Parse(at[1], CultureInfo.InvariantCulture) is float y && y > 0 && y < UnityEngine.Screen.height)
-			{
-				Assert.False(TurnManager.instance.IsActivePlayerAI);
-				turns.Add(TurnManager.instance.round + ":" + (TurnManager.instance.IsPlayer1Turn ? 1 : 2));
-				game.Do(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {0} {2} 0.78", at[0], y, y - 118));
-				return true;
-			}
-			last = where;
-			game.Do("wait 0.5");
-		}
-		throw new Xunit.Sdk.XunitException("no turn came:\n" + game.Screen());
-	}
-
 	[Fact]
 	public void BothPlayersChooseInTurnAndBackingOutReturnsAStep()
 	{
@@ -76,7 +54,11 @@ public class PassAndPlayTests
 			game.Do("click FactionSelect/Confirm", "click PowerupSelect/Confirm", "click FactionSelect/Confirm", "click PowerupSelect/Confirm");
 			int coins = Currency.Count;
 			List<string> turns = new List<string>();
-			while (Launch(game, turns)) { }
+			while (game.Launch(118, beforeDrag: () =>
+			{
+				Assert.False(TurnManager.instance.IsActivePlayerAI);
+				turns.Add(TurnManager.instance.round + ":" + (TurnManager.instance.IsPlayer1Turn ? 1 : 2));
+			})) { }
 			// Turns alternate in a round; the next round starts with the player who went second.
 			Assert.EndsWith(":1", turns[0]);
 			for (int i = 1; i < turns.Count; i++)

@@ -18,25 +18,6 @@ public class PowerTests
 		return game;
 	}
 
-	/// <summary>Waits for the next boat to stand still on screen and pulls it back by the given pixels.</summary>
-	static void Launch(GameHarness game, int pull)
-	{
-		string last = null;
-		for (int i = 0; i < 240; i++)
-		{
-			string where = game.Do("where Controls(Clone)");
-			string[] at = where.Split(' ');
-			if (where == last && at.Length == 2 && float.Parse(at[1], CultureInfo.InvariantCulture) is float y && y > 0 && y < UnityEngine.Screen.height)
-			{
-				game.Do(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {0} {2} 0.78", at[0], y, y - pull));
-				return;
-			}
-			last = where;
-			game.Do("wait 0.5");
-		}
-		throw new Xunit.Sdk.XunitException("no turn came:\n" + game.Screen());
-	}
-
 	/// <summary>Waits until the button's timer shows, as it does while its power can be tapped.</summary>
 	static void WaitAvailable(GameHarness game, string button)
 	{
@@ -51,7 +32,7 @@ public class PowerTests
 	{
 		using (GameHarness game = StartMatch("navy", "anchor_silver"))
 		{
-			Launch(game, 110);
+			game.Launch(110);
 			WaitAvailable(game, "P1Power2");
 			Assert.Contains(Buttons + "P1Power3/Timer", game.Screen());
 			Assert.DoesNotContain(Buttons + "P1Power1/Timer", game.Screen());
@@ -73,7 +54,7 @@ public class PowerTests
 	{
 		using (GameHarness game = StartMatch("navy", "none"))
 		{
-			Launch(game, 110);
+			game.Launch(110);
 			WaitAvailable(game, "P1Power2");
 			game.Do("wait 6");
 			Assert.DoesNotContain("/Timer", game.Screen());
@@ -89,12 +70,12 @@ public class PowerTests
 	{
 		using (GameHarness game = StartMatch("starter", "second_chance"))
 		{
-			Launch(game, 110);
+			game.Launch(110);
 			GameObject first = TurnManager.instance.lastSpawnedBoat;
-			Launch(game, 110);
+			game.Launch(110);
 			game.Do("wait 8");
 			Vector3 resting = first.transform.position;
-			Launch(game, 160);
+			game.Launch(160);
 			WaitAvailable(game, "P1Power3");
 			game.Do("click " + Buttons + "P1Power3", "wait 6");
 			Assert.Equal(2, TurnManager.instance.turnIndex);
@@ -102,7 +83,7 @@ public class PowerTests
 			Assert.True(TurnManager.instance.IsRedoTurn);
 			Assert.True((first.transform.position - resting).magnitude < 0.1f);
 			Assert.True(TurnManager.instance.lastSpawnedBoat.transform.position.magnitude < 0.1f);
-			Launch(game, 110);
+			game.Launch(110);
 			game.Do("wait 12");
 			Assert.Equal(3, TurnManager.instance.turnIndex);
 			Assert.False(TurnManager.instance.IsRedoTurn);
@@ -115,8 +96,8 @@ public class PowerTests
 	{
 		using (GameHarness game = StartMatch("starter", "blessed_waters"))
 		{
-			Launch(game, 110);
-			Launch(game, 110);
+			game.Launch(110);
+			game.Launch(110);
 			for (int i = 0; i < 40 && TurnManager.instance.boatManager.P1Boats.Count < 2; i++) game.Do("wait 0.5");
 			GameObject resting = TurnManager.instance.boatManager.P1Boats[0];
 			GameObject next = TurnManager.instance.boatManager.P1Boats[1];
@@ -137,7 +118,7 @@ public class PowerTests
 	{
 		using (GameHarness game = StartMatch("phantoms", "none", "vikings"))
 		{
-			Launch(game, 110);
+			game.Launch(110);
 			WaitAvailable(game, "P1Power2");
 			GameObject ghost = TurnManager.instance.lastSpawnedBoat;
 			game.Do("click " + Buttons + "P1Power2", "wait 4");
@@ -145,7 +126,7 @@ public class PowerTests
 			Assert.False(ghost.collider.enabled);
 			Assert.True(Mathf.Abs(at.y) < 0.1f);
 			Assert.Equal(3, ghost.GetComponent<ScoreComponent>().Score);
-			Launch(game, 110);
+			game.Launch(110);
 			GameObject other = TurnManager.instance.lastSpawnedBoat;
 			game.Do("wait 5");
 			Assert.True((ghost.transform.position - at).magnitude < 0.1f);

@@ -28,25 +28,6 @@ public class TutorialTests
 		Assert.Contains(Banner + "To launch, pull the ship back and let go when the two moving circles meet.", game.Screen());
 	}
 
-	/// <summary>Waits until the boat is ready and still, then pulls it back by the given pixels.</summary>
-	static void Launch(GameHarness game, int pull)
-	{
-		string last = null;
-		for (int i = 0; i < 120; i++)
-		{
-			string where = game.Do("where Controls(Clone)");
-			string[] at = where.Split(' ');
-			if (where == last && at.Length == 2 && float.Parse(at[1], CultureInfo.InvariantCulture) is float y && y > 0 && y < Screen.height)
-			{
-				game.Do(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {0} {2} 0.78", at[0], y, y - pull));
-				return;
-			}
-			last = where;
-			game.Do("wait 0.5");
-		}
-		throw new Xunit.Sdk.XunitException("no launch step:\n" + game.Screen());
-	}
-
 	/// <summary>Waits up to the given seconds for a text on screen.</summary>
 	static bool WaitFor(GameHarness game, string text, int seconds)
 	{
@@ -60,11 +41,11 @@ public class TutorialTests
 		using (GameHarness game = new GameHarness())
 		{
 			ReachLaunchStep(game.Start());
-			Launch(game, 160);
+			game.Launch(160);
 			Assert.True(WaitFor(game, TryAgain, 15));
 			Assert.Equal(0, TurnManager.instance.turnIndex);
 
-			Launch(game, 110);
+			game.Launch(110);
 			Assert.True(WaitFor(game, PowerStep, 20));
 			Assert.DoesNotContain(TryAgain, game.Screen());
 			game.Do("click P1Power2", "wait 2");
@@ -87,7 +68,7 @@ public class TutorialTests
 		using (GameHarness game = new GameHarness())
 		{
 			ReachLaunchStep(game.Start());
-			Launch(game, 52);
+			game.Launch(52);
 			GameObject boat = TurnManager.instance.lastSpawnedBoat;
 			for (int i = 0; i < 40 && !boat.GetComponent<StopDetect>().HasStoppedSinceLaunch; i++) game.Do("wait 0.25");
 			// It stops on the water, short of the zones.
@@ -96,7 +77,7 @@ public class TutorialTests
 			Assert.True(WaitFor(game, TryAgain, 15));
 			Assert.Equal(0, TurnManager.instance.turnIndex);
 
-			Launch(game, 60);
+			game.Launch(60);
 			Assert.True(WaitFor(game, PowerStep, 20));
 			Assert.Equal(1, TurnManager.instance.lastSpawnedBoat.GetComponent<ScoreComponent>().Score);
 			// The turn ends once the power is used: it counts and is not played again.
