@@ -10,7 +10,6 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public static string loadedLevelName = "";
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
@@ -35,7 +34,6 @@ namespace UnityEngine
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Engine.LoadLevel(name); }
 
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
-		public static bool quitRequested;
-		public static void Quit() { quitRequested = true; Debug.Log("Application.Quit"); }
+		public static void Quit() { Debug.Log("Application.Quit"); }
 	}
 }

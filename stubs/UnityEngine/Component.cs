@@ -1,4 +1,4 @@
-// Unity engine stand-in: Component, Behaviour and MonoBehaviour (coroutines, Invoke).
+// Unity engine stand-in: Component, Behaviour and MonoBehaviour (coroutines).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -29,14 +29,11 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { return gameObjectRef.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return gameObjectRef.GetComponent<T>(); }
-		public Component GetComponent(string type) { return gameObjectRef.GetComponent(type); }
-		public Component[] GetComponents(Type type) { return gameObjectRef.GetComponents(type); }
 		public T[] GetComponents<T>() where T : Component { return gameObjectRef.GetComponents<T>(); }
 		public Component GetComponentInChildren(Type type) { return gameObjectRef.GetComponentInChildren(type); }
 		public T GetComponentInChildren<T>() where T : Component { return gameObjectRef.GetComponentInChildren<T>(); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return gameObjectRef.GetComponentsInChildren(type, includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component { return gameObjectRef.GetComponentsInChildren<T>(includeInactive); }
-		public bool CompareTag(string t) { return gameObjectRef.tag == t; }
 
 		public void SendMessage(string methodName) { gameObjectRef.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { gameObjectRef.SendMessage(methodName, value); }
@@ -76,39 +73,6 @@ namespace UnityEngine
 			co.Advance();
 			return co;
 		}
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			System.Reflection.MethodInfo[] m = Messages.Find(GetType(), methodName);
-			if (m.Length == 0) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			Coroutine co = StartCoroutine((IEnumerator)Engine.Call(this, m[0], m[0].GetParameters().Length == 1 ? new object[] { value } : null));
-			co.methodName = methodName;
-			return co;
-		}
-		public void StopCoroutine(string methodName) { foreach (Coroutine c in coroutines.ToArray()) if (c.methodName == methodName) c.Stop(); }
-		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in coroutines.ToArray()) if (c.root == routine) c.Stop(); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
 		public void StopAllCoroutines() { foreach (Coroutine c in coroutines.ToArray()) c.Stop(); }
-
-		public void Invoke(string methodName, float time) { StartCoroutine(InvokeLater(methodName, time, -1f)); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { StartCoroutine(InvokeLater(methodName, time, repeatRate)); }
-		public void CancelInvoke() { foreach (Coroutine c in coroutines.ToArray()) if (c.invoked != null) c.Stop(); }
-		public void CancelInvoke(string methodName) { foreach (Coroutine c in coroutines.ToArray()) if (c.invoked == methodName) c.Stop(); }
-		public bool IsInvoking(string methodName) { return coroutines.Exists(c => c.invoked == methodName && !c.done); }
-
-		IEnumerator InvokeLater(string methodName, float time, float repeat)
-		{
-			coroutines[coroutines.Count - 1].invoked = methodName;
-			yield return new WaitForSeconds(time);
-			do
-			{
-				System.Reflection.MethodInfo[] m = Messages.Find(GetType(), methodName);
-				if (m.Length > 0) Engine.Call(this, m[0], null);
-				if (repeat < 0f) yield break;
-				yield return new WaitForSeconds(repeat);
-			} while (true);
-		}
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

@@ -14,34 +14,28 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
 	/// <summary>Something a coroutine may wait on until it says it is done (level loads, web requests).</summary>
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool done;
 		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1f : 0f; } }
-		public bool allowSceneActivation = true;
 	}
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		readonly MonoBehaviour owner;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-		internal readonly IEnumerator root;
-		internal string methodName, invoked;
 		internal bool done;
 		// What the routine waits on: a frame number, a time, a fixed step, another coroutine or an operation.
 		int resumeFrame;
 		float resumeTime = float.NegativeInfinity;
-		bool waitFixed, waitEndOfFrame;
+		bool waitFixed;
 		object waitOn;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			this.owner = owner;
-			root = routine;
 			stack.Push(routine);
 		}
 
@@ -51,11 +45,10 @@ namespace UnityEngine
 			owner.coroutines.Remove(this);
 		}
 
-		bool Waiting(bool fixedStep, bool endOfFrame)
+		bool Waiting(bool fixedStep)
 		{
 			if (waitFixed) return !fixedStep;
-			if (waitEndOfFrame) return !endOfFrame;
-			if (fixedStep || endOfFrame) return true;
+			if (fixedStep) return true;
 			if (Time.frameCount < resumeFrame || Time.time < resumeTime) return true;
 			if (waitOn is Coroutine c) return !c.done;
 			if (waitOn is AsyncOperation op) return !op.isDone;
@@ -63,16 +56,16 @@ namespace UnityEngine
 		}
 
 		/// <summary>Resumes the routine if what it waits on is over; true when it ran.</summary>
-		internal bool Resume(bool fixedStep, bool endOfFrame)
+		internal bool Resume(bool fixedStep)
 		{
-			if (done || Waiting(fixedStep, endOfFrame)) return false;
+			if (done || Waiting(fixedStep)) return false;
 			Advance();
 			return true;
 		}
 
 		internal void Advance()
 		{
-			waitFixed = waitEndOfFrame = false; waitOn = null; resumeTime = float.NegativeInfinity;
+			waitFixed = false; waitOn = null; resumeTime = float.NegativeInfinity;
 			while (!done)
 			{
 				IEnumerator top = stack.Peek();
@@ -91,7 +84,6 @@ namespace UnityEngine
 				resumeFrame = Time.frameCount + 1;
 				if (y is WaitForSeconds w) resumeTime = Time.time + w.seconds;
 				else if (y is WaitForFixedUpdate) waitFixed = true;
-				else if (y is WaitForEndOfFrame) waitEndOfFrame = true;
 				else if (y is Coroutine || y is AsyncOperation) { waitOn = y; resumeFrame = 0; }
 				return;
 			}

@@ -151,7 +151,7 @@ namespace UnityEngine
 		public static void LoadLevelNow(string name)
 		{
 			AsyncOperation op = LoadLevel(name);
-			if (!op.isDone) { pendingLevels.RemoveAt(pendingLevels.Count - 1); Application.loadedLevelName = name; Build(levels[name]); }
+			if (!op.isDone) { pendingLevels.RemoveAt(pendingLevels.Count - 1); Build(levels[name]); }
 		}
 
 		// ---- destroying ----
@@ -193,7 +193,6 @@ namespace UnityEngine
 			foreach ((string name, AsyncOperation op) in pendingLevels.ToArray())
 			{
 				pendingLevels.Remove((name, op));
-				Application.loadedLevelName = name;
 				Build(levels[name]);
 				op.done = true;
 			}
@@ -202,13 +201,12 @@ namespace UnityEngine
 			while (Time.NextFixedStep())
 			{
 				ForEachEnabled("FixedUpdate");
-				ResumeCoroutines(true, false);
+				ResumeCoroutines(true);
 				FixedStep?.Invoke();
 			}
 			ForEachEnabled("Update");
-			ResumeCoroutines(false, false);
+			ResumeCoroutines(false);
 			ForEachEnabled("LateUpdate");
-			ResumeCoroutines(false, true);
 			FrameEnded?.Invoke();
 			foreach ((Object obj, float time) d in destroyQueue.ToArray())
 				if (d.time <= Time.time) { destroyQueue.Remove(d); DestroyNow(d.obj); }
@@ -242,11 +240,11 @@ namespace UnityEngine
 			}
 		}
 
-		static void ResumeCoroutines(bool fixedStep, bool endOfFrame)
+		static void ResumeCoroutines(bool fixedStep)
 		{
 			foreach (Component c in live.ToArray())
 				if (c is MonoBehaviour mb && mb.coroutines.Count > 0)
-					foreach (Coroutine co in mb.coroutines.ToArray()) co.Resume(fixedStep, endOfFrame);
+					foreach (Coroutine co in mb.coroutines.ToArray()) co.Resume(fixedStep);
 		}
 
 		/// <summary>Sends OnApplicationPause(paused) to every live behaviour.</summary>

@@ -60,8 +60,6 @@ namespace UnityEngine
 			Engine.Refresh(this);
 		}
 
-		public bool CompareTag(string t) { return tag == t; }
-
 		public Component AddComponent(Type type)
 		{
 			Component c = (Component)Activator.CreateInstance(type);
@@ -79,11 +77,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components) if (!c.destroyed && c.GetType().Name == type) return c;
-			return null;
-		}
 		public Component[] GetComponents(Type type)
 		{
 			List<Component> found = new List<Component>();
@@ -137,26 +130,11 @@ namespace UnityEngine
 				Debug.LogError("BroadcastMessage " + methodName + " has no receiver on " + name);
 		}
 
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject go in Engine.SceneObjects())
-				if (go.activeInHierarchy && (go.name == name || (name.Contains("/") && go.transform.GetPath().EndsWith(name))))
-					return go;
-			return null;
-		}
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			foreach (GameObject go in Engine.SceneObjects()) if (go.activeInHierarchy && go.tag == tag) return go;
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> found = new List<GameObject>();
-			foreach (GameObject go in Engine.SceneObjects()) if (go.activeInHierarchy && go.tag == tag) found.Add(go);
-			return found.ToArray();
-		}
-
 		internal override Object CloneAsset() { return Cloner.Instantiate(this, null, null); }
 	}
 
