@@ -44,7 +44,6 @@ namespace UnityEngine
 		public float speed = 1f;
 		public float weight;
 		public float length { get { return clip.length; } }
-		public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
 
 		/// <summary>The state's own mode, else its clip's, else the Animation's.</summary>
 		public WrapMode wrapMode

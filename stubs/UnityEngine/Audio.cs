@@ -32,7 +32,6 @@ namespace UnityEngine
 		[SerializeField] float pitchValue = 1f;
 		[SerializeField] bool looping;
 		[SerializeField] bool playAwake = true;
-		[SerializeField] bool muted;
 
 		bool playing, paused;
 		float startedAt, pausedAt;
@@ -42,7 +41,6 @@ namespace UnityEngine
 		public float volume { get { return vol; } set { vol = Mathf.Clamp01(value); } }
 		public bool loop { get { return looping; } set { looping = value; } }
 		public bool playOnAwake { get { return playAwake; } set { playAwake = value; } }
-		public bool mute { get { return muted; } set { muted = value; } }
 
 		public float pitch
 		{
@@ -110,14 +108,6 @@ namespace UnityEngine
 			shots.Add((clip, Rate > 0f ? Now + clip.length / Rate : float.PositiveInfinity));
 		}
 
-		/// <summary>Host call: the clips sounding now, the main clip first, then the one-shots.</summary>
-		public AudioClip[] Sounding()
-		{
-			List<AudioClip> list = new List<AudioClip>();
-			if (isPlaying) list.Add(clipRef);
-			foreach ((AudioClip c, float end) in shots) if (end > Now) list.Add(c);
-			return list.ToArray();
-		}
 
 		void OnEnable() { if (playAwake && clipRef != null) Play(); }
 		void OnDisable() { Stop(); }

@@ -13,7 +13,6 @@ namespace UnityEngine
 
 		/// <summary>Vertical field of view in degrees.</summary>
 		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
-		public float nearClipPlane { get { return m_NearClip; } set { m_NearClip = value; } }
 		public float farClipPlane { get { return m_FarClip; } set { m_FarClip = value; } }
 		public float depth { get { return m_Depth; } set { m_Depth = value; } }
 		public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
@@ -59,12 +58,6 @@ namespace UnityEngine
 			return new Vector3((x * 0.5f + 0.5f) * Screen.width, (y * 0.5f + 0.5f) * Screen.height, v.z);
 		}
 
-		/// <summary>The world point at the screen point, z units along the view direction.</summary>
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			Transform t = transform;
-			return t.position + t.rotation * (ViewDirection(position) * position.z);
-		}
 	}
 
 	public struct Resolution

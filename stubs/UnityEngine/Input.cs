@@ -42,7 +42,6 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) { return key != KeyCode.None && keys.key == key && keys.held; }
 		public static bool GetKeyDown(KeyCode key) { return key != KeyCode.None && keys.key == key && keys.down; }
-		public static bool GetKeyUp(KeyCode key) { return key != KeyCode.None && keys.key == key && keys.up; }
 
 		// ---- the host's side ----
 
@@ -64,12 +63,6 @@ namespace UnityEngine
 			touchFrames.Enqueue(new Touch(0, to, Vector2.zero, TouchPhase.Ended));
 		}
 
-		/// <summary>One finger down at the point, lifted on the next frame.</summary>
-		public static void QueueTouchTap(Vector2 at)
-		{
-			touchFrames.Enqueue(new Touch(0, at, Vector2.zero, TouchPhase.Began));
-			touchFrames.Enqueue(new Touch(0, at, Vector2.zero, TouchPhase.Ended));
-		}
 
 		/// <summary>The key goes down for one frame and comes up on the next.</summary>
 		public static void PressKey(KeyCode key) { HoldKey(key, 0f); }
@@ -83,7 +76,6 @@ namespace UnityEngine
 		}
 
 		/// <summary>No queued touch or key is left to play.</summary>
-		public static bool IsIdle { get { return touchFrames.Count == 0 && keyFrames.Count == 0; } }
 
 		/// <summary>Before each frame: the next queued touch and key state become current.</summary>
 		internal static void Advance()

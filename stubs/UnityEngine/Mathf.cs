@@ -39,17 +39,12 @@ namespace UnityEngine
 		public static float Cos(float f) { return (float)Math.Cos(f); }
 		public static float Tan(float f) { return (float)Math.Tan(f); }
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
-		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		// Halves round to even, as Unity does.
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
 
 		// 1 for zero and positive values, -1 for negative ones.
 		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 
-		public static bool Approximately(float a, float b)
-		{
-			return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
-		}
 
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 

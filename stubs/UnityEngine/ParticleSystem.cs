@@ -11,10 +11,8 @@ namespace UnityEngine
 		[SerializeField] bool emitting = true;
 		[SerializeField] float rate = 10f;
 		[SerializeField] float lifetime = 5f;
-		[SerializeField] float speed = 5f;
 		[SerializeField] float size = 1f;
 		[SerializeField] float rotation;
-		[SerializeField] Color color = Color.white;
 		[SerializeField] int maxCount = 1000;
 
 		bool playing;
@@ -27,20 +25,15 @@ namespace UnityEngine
 		public float duration { get { return systemDuration; } set { systemDuration = Mathf.Max(0.05f, value); } }
 		public bool loop { get { return looping; } set { looping = value; } }
 		public bool playOnAwake { get { return playAwake; } set { playAwake = value; } }
-		public bool enableEmission { get { return emitting; } set { emitting = value; } }
 		/// <summary>Particles emitted per second while playing.</summary>
 		public float emissionRate { get { return rate; } set { rate = Mathf.Max(0f, value); } }
 		public float startLifetime { get { return lifetime; } set { lifetime = value; } }
-		public float startSpeed { get { return speed; } set { speed = value; } }
 		public float startSize { get { return size; } set { size = value; } }
 		/// <summary>Radians.</summary>
 		public float startRotation { get { return rotation; } set { rotation = value; } }
-		public Color startColor { get { return color; } set { color = value; } }
-		public int maxParticles { get { return maxCount; } set { maxCount = Mathf.Max(0, value); } }
 
 		/// <summary>Playing and still inside its duration (or looping).</summary>
 		public bool isPlaying { get { return playing && (looping || elapsed < systemDuration); } }
-		public int particleCount { get { return deaths.Count; } }
 
 		IEnumerable<ParticleSystem> Systems(bool withChildren)
 		{

@@ -108,10 +108,6 @@ namespace UnityEngine
 		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 		public static implicit operator LayerMask(int mask) { LayerMask m; m.m_Mask = mask; return m; }
 
-		/// <summary>Unity's built-in layers; the user layers 8 to 31 are unnamed here.</summary>
-		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-
-		public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName); }
 	}
 
 	/// <summary>The fixed-step physics: moves bodies, rests them on static ground, pushes bodies apart and reports

@@ -53,12 +53,6 @@ namespace UnityEngine
 		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
 
 		// The part of vector along onNormal (any length); zero when onNormal is zero.
-		public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-		{
-			float sqr = Dot(onNormal, onNormal);
-			if (sqr < 1e-12f) return zero;
-			return onNormal * (Dot(vector, onNormal) / sqr);
-		}
 
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
 		{
