@@ -445,11 +445,26 @@ namespace GameServer
 			}
 		}
 
-		void UseFreePlay(UserRecord u, string faction, bool isFreePlay)
+		/// <summary>Takes the side's cost from the user and records a free play of its faction; the cost.</summary>
+		int PayForSide(UserRecord u, JsonObject body, string faction)
 		{
-			if (isFreePlay && !string.IsNullOrEmpty(faction)) {
+			int cost = Json.Int(body, "cost", 0);
+			Charge(u, cost);
+			if (Json.Bool(body, "isFreePlay") && !string.IsNullOrEmpty(faction)) {
 				u.FreePlays[faction] = DateTime.UtcNow.AddDays(7);
 				u.Version++;
+			}
+			return cost;
+		}
+
+		/// <summary>Puts a player's chosen side in seat 0 (the owner's) or 1.</summary>
+		static void SetSide(GameRecord g, int seat, string faction, string skin, string powerup, int cost)
+		{
+			powerup = powerup ?? string.Empty;
+			if (seat == 0) {
+				g.Faction1 = faction; g.Skin1 = skin; g.Powerup1 = powerup; g.Cost1 = cost;
+			} else {
+				g.Faction2 = faction; g.Skin2 = skin; g.Powerup2 = powerup; g.Cost2 = cost;
 			}
 		}
 
@@ -545,30 +560,20 @@ namespace GameServer
 		GameRecord RandomGame(UserRecord me, JsonObject body)
 		{
 			string faction = Json.Str(body, "selectedFaction");
-			int cost = Json.Int(body, "cost", 0);
-			bool freePlay = Json.Bool(body, "isFreePlay");
 			CheckActiveGames(me);
-			Charge(me, cost);
-			UseFreePlay(me, faction, freePlay);
+			int cost = PayForSide(me, body, faction);
 
 			GameRecord g = games.Where(x => x.IsRandom && x.User2 == null && x.Winner < 0 && x.User1 != me)
 				.OrderBy(x => x.Created).FirstOrDefault();
 			if (g != null) {
 				g.User2 = me;
-				g.Faction2 = faction;
-				g.Skin2 = Json.Str(body, "selectedSkin");
-				g.Powerup2 = Json.Str(body, "selectedPowerup") ?? string.Empty;
-				g.Cost2 = cost;
 				g.LastActivity = DateTime.UtcNow;
-				return g;
+			} else {
+				g = NewGame(me);
+				g.IsRandom = true;
+				g.Accepted = true;
 			}
-			g = NewGame(me);
-			g.IsRandom = true;
-			g.Accepted = true;
-			g.Faction1 = faction;
-			g.Skin1 = Json.Str(body, "selectedSkin");
-			g.Powerup1 = Json.Str(body, "selectedPowerup") ?? string.Empty;
-			g.Cost1 = cost;
+			SetSide(g, g.SeatOf(me), faction, Json.Str(body, "selectedSkin"), Json.Str(body, "selectedPowerup"), cost);
 			return g;
 		}
 
@@ -586,18 +591,12 @@ namespace GameServer
 				throw new ApiError(400, "You can't start a game with yourself.");
 			}
 			string faction = Json.Str(game, "faction1");
-			int cost = Json.Int(body, "cost", 0);
-			bool freePlay = Json.Bool(body, "isFreePlay");
 			CheckActiveGames(me);
-			Charge(me, cost);
-			UseFreePlay(me, faction, freePlay);
+			int cost = PayForSide(me, body, faction);
 
 			GameRecord g = NewGame(me);
 			g.User2 = other;
-			g.Faction1 = faction;
-			g.Skin1 = Json.Str(game, "skin1");
-			g.Powerup1 = Json.Str(game, "powerup1") ?? string.Empty;
-			g.Cost1 = cost;
+			SetSide(g, 0, faction, Json.Str(game, "skin1"), Json.Str(game, "powerup1"), cost);
 			return g;
 		}
 
@@ -661,15 +660,9 @@ namespace GameServer
 				return g;
 			}
 			string faction = Json.Str(body, "selectedFaction");
-			int cost = Json.Int(body, "cost", 0);
-			bool freePlay = Json.Bool(body, "isFreePlay");
-			Charge(me, cost);
-			UseFreePlay(me, faction, freePlay);
+			int cost = PayForSide(me, body, faction);
 			g.Accepted = true;
-			g.Faction2 = faction;
-			g.Skin2 = Json.Str(body, "selectedSkin");
-			g.Powerup2 = Json.Str(body, "selectedPowerup") ?? string.Empty;
-			g.Cost2 = cost;
+			SetSide(g, 1, faction, Json.Str(body, "selectedSkin"), Json.Str(body, "selectedPowerup"), cost);
 			g.LastActivity = DateTime.UtcNow;
 			return g;
 		}
