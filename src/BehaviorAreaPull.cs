@@ -17,9 +17,7 @@ public class BehaviorAreaPull : BehaviorBoatModifier
 
 			Vector3 diff = go.transform.position - boat.transform.position;
 			float dist = diff.magnitude;
-			// This returns rather than continues, so the first boat beyond radius ends the pass
-			// for every boat after it.
-			if (dist > this.radius) return;
+			if (dist > this.radius) continue;
 
 			// Farther boats get more force: at radius 20, a boat 10 away gets Lerp(1,20,0.5)=10.5.
 			float percent = Mathf.Clamp01(dist / this.radius);

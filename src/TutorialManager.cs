@@ -91,6 +91,8 @@ public class TutorialManager : MonoBehaviour {
 	void OnReturnMainMenu (Notification notify)
 	{
 		mainUIPanel.enabled = true;
+		Game.Paused = false;
+		if (followCamera != null) followCamera.enabled = true;
 
 		Disable();
 

@@ -62,11 +62,12 @@ public sealed class GameHarness : IDisposable
 	public string Screen() { return Session.Screen(); }
 
 	/// <summary>
-	/// A human turn: waits until the boat's controls are still on screen, then pulls the boat back
-	/// by the given pixels and lets go after the meter's perfect time; false when the match ended
-	/// first. beforeDrag runs just before the drag.
+	/// A human turn: waits until the boat's controls are still on screen, moves the boat sideways by
+	/// a drag of move pixels beside it, then pulls the boat back by the given pixels and lets go
+	/// after the meter's perfect time; false when the match ended first. beforeDrag runs just before
+	/// the pull.
 	/// </summary>
-	public bool Launch(int pull, float seconds = 0.78f, Action beforeDrag = null)
+	public bool Launch(int pull, float seconds = 0.78f, Action beforeDrag = null, int move = 0)
 	{
 		string last = null;
 		for (int i = 0; i < 240; i++)
@@ -76,6 +77,12 @@ public sealed class GameHarness : IDisposable
 			string[] at = where.Split(' ');
 			if (where == last && at.Length == 2 && float.Parse(at[1], CultureInfo.InvariantCulture) is float y && y > 0 && y < UnityEngine.Screen.height)
 			{
+				if (move != 0)
+				{
+					Do("drag 300 200 " + (300 + move) + " 200");
+					(move, last) = (0, null);
+					continue;
+				}
 				beforeDrag?.Invoke();
 				Do(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {0} {2} {3}", at[0], y, y - pull, seconds));
 				return true;

@@ -138,4 +138,23 @@ public class PowerTests
 			Assert.Empty(game.Exceptions());
 		}
 	}
+
+	[Fact]
+	public void TheWarHornPullsAShipInRangeLaunchedAfterOneOutOfRange()
+	{
+		using (GameHarness game = StartMatch("vikings", "none"))
+		{
+			// Player 1: a short launch off to one side (far), one into zone 2 (near), then the horn
+			// from zone 3; player 2 launches off the water beside them.
+			foreach ((int move, int pull) in new[] { (-300, 52), (300, 160), (0, 96), (300, 160), (100, 106) })
+				game.Launch(pull, move: move);
+			WaitAvailable(game, "P1Power2");
+			GameObject near = TurnManager.instance.boatManager.P1Boats[1];
+			Vector3 at = near.transform.position;
+			game.Do("click " + Buttons + "P1Power2", "wait 8");
+			Assert.True((near.transform.position - at).magnitude > 3f, at + " -> " + near.transform.position);
+			Assert.Contains("Scoreboard/P1/Score: 7\n", game.Screen());
+			Assert.Empty(game.Exceptions());
+		}
+	}
 }

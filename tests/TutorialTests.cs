@@ -108,4 +108,19 @@ public class TutorialTests
 			Assert.Empty(game.Exceptions());
 		}
 	}
+
+	[Fact]
+	public void QuittingAtTheStartPromptLeavesTheNextMatchPlayable()
+	{
+		using (GameHarness game = new GameHarness())
+		{
+			Assert.Contains("GameUI/Tutorial/StartButton/Label: START", game.Start().Screen());
+			game.Do("key Escape", "wait 2", "click Tabs/Games", "click GamesPanel/NewGame", "click NewGamePanel/SinglePlayer", "click FactionSelect/Confirm", "click PowerupSelect/Confirm");
+			game.Launch(110);
+			// The launch takes, then the computer plays its turn.
+			for (int i = 0; i < 60 && TurnManager.instance.turnIndex < 2; i++) game.Do("wait 1");
+			Assert.Equal(2, TurnManager.instance.turnIndex);
+			Assert.Empty(game.Exceptions());
+		}
+	}
 }
