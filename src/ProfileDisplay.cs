@@ -30,7 +30,6 @@ public class ProfileDisplay : MonoBehaviour
 		Currency.countChangedDelegate += OnCurrencyCountChanged;
 		// Called directly because the change event does not fire for the balance already held.
 		OnCurrencyCountChanged(Currency.Count);
-		labelPlayerName.text = Server.IsLoggedIn ? Server.localUser.username : string.Empty;
 
 		avatarIcon.enabled = true;
 		UpdateAvatar();
@@ -53,6 +52,7 @@ public class ProfileDisplay : MonoBehaviour
 
 	void UpdateAvatar()
 	{
+		labelPlayerName.text = Server.IsLoggedIn ? Server.localUser.username : string.Empty;
 		string key = SelectedAvatar;
 		Texture2D tex = AvatarList.GetTextureForKey(key);
 		avatarIcon.SetTexture(tex);

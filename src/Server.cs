@@ -20,6 +20,7 @@ public class Server : MonoBehaviour
 	private const string PREFS_KEY_SESSION = "server_session";
 	private const string PREFS_KEY_LAST_READ_NEWS = "news_last_read";
 	private const string SESSION_COOKIE = "session";
+	private static readonly string[] COIN_CHANGING_PATHS = { "games/random", "games/create", "/accept", "/decline", "/finish", "/acknowledge" };
 
 	public delegate void ServerResponse(string text, int status, bool timeout);
 	public delegate void SuccessDelegate();
@@ -110,6 +111,14 @@ public class Server : MonoBehaviour
 
 		if (callback != null)
 			callback(text, status, state == HTTP.RequestState.Timeout);
+
+		// The server changes the player's coins on these: the shown balance follows the account.
+		if (status == HTTP_OK && IsLoggedIn && Array.Exists(COIN_CHANGING_PATHS, p => path.EndsWith(p)))
+			Get("users/me", delegate(string user, int userStatus, bool userTimeout)
+			{
+				if (userStatus == HTTP_OK)
+					ParseUserData(user, false);
+			});
 	}
 
 	#endregion
@@ -195,14 +204,15 @@ public class Server : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Takes the user from a server answer, and its coins; a login (isLogin) also tells the
-	/// listeners and registers for push notifications.
+	/// Takes the user from a server answer, and its coins, and shows them; a login (isLogin) also
+	/// tells the listeners and registers for push notifications.
 	/// </summary>
 	public static void ParseUserData(string text, bool isLogin)
 	{
 		ServerUserInstance user = JsonHelper.ToObject<ServerUserInstance>(text);
 		localUser = user;
 		Currency.Count = user.currency;
+		ProfileDisplay.OnUserDataUpdated();
 
 		if (isLogin)
 		{
@@ -222,6 +232,7 @@ public class Server : MonoBehaviour
 			localUser = null;
 			numActiveOnlineGames = 0;
 			Currency.RevertToLocalCount();
+			ProfileDisplay.OnUserDataUpdated();
 			NotificationCenter.PostNotification(new Notification(NotificationType.OnLoggedOut));
 			if (onLoginStatusChange != null)
 				onLoginStatusChange();

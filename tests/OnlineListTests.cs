@@ -40,7 +40,9 @@ public class OnlineListTests
 			Assert.Equal(0, (int)game["acknowledgedFinished"]);
 			Assert.Contains("CoinItem2/Desc: Game Win\n", end);
 			Assert.Contains("CoinItem3/Coins: 20\n", end);
-			Assert.Contains("CoinItem4/Coins: " + (int)bob.Send("GET", "users/username/alice_a")["currency"] + "\n", end);
+			int coins = (int)bob.Send("GET", "users/username/alice_a")["currency"];
+			Assert.Contains("CoinItem4/Coins: " + coins + "\n", end);
+			Assert.Contains("Header/Coins: " + coins + "\n", aliceGame.Do("click ContentOnline/MainMenuButton", "wait 2") + aliceGame.Screen());
 			Assert.Empty(aliceGame.Exceptions());
 
 			// Bob's card asks him to look: he sees her last turn, the result, and it is acknowledged.
@@ -62,6 +64,7 @@ public class OnlineListTests
 			list = bobGame.Do("click GameUI/HUD/QuitButton", "wait 3") + bobGame.Screen();
 			Assert.Equal("card_tab_their_turn alice_a overlay_invited", Card(list, "2_001_Active"));
 			Assert.Equal("card_tab_they_won alice_a overlay_loser overlay_winner", Card(list, "4_001_Finished"));
+			Assert.Contains("Header/Coins: " + (int)alice.Send("GET", "users/username/bobby_b")["currency"] + "\n", list);
 			Assert.Empty(bobGame.Exceptions());
 		}
 	}

@@ -53,11 +53,12 @@ public class OnlineTests
 	[Fact]
 	public void ATurnGoesToTheServerAndTheOpponentsTurnIsReplayedAfterTheWait()
 	{
-		using (GameServerHost server = GameServerHost.Start(0))
+		using (GameServerHost server = GameServerHost.Start(0, new GameServerOptions { StartingCoins = 200 }))
 		using (GameHarness alice = SignUp(server, "alice_a"))
 		{
 			Rival bob = new Rival(server, "bobby_b");
-			alice.Do("click GamesPanel/NewGame", "click NewGamePanel/Online", "click NewOnlineGamePanel/Random", "click FactionSelect/Confirm", "click PowerupSelect/Confirm");
+			alice.Do("click GamesPanel/NewGame", "click NewGamePanel/Online", "click NewOnlineGamePanel/Random", "click FactionSelect/Confirm",
+				"click Powers/anchor_silver", "click PowerupSelect/Confirm");
 			Play(alice);
 			WaitFor(alice, Waiting);
 
@@ -82,6 +83,9 @@ public class OnlineTests
 			Assert.Equal(3, (int)sent["numTurns"]);
 			Assert.Equal(2, (int)sent["turns"][0]["index"]);
 			Assert.Equal(1, (int)sent["turns"][1]["index"]);
+			// The power's 25 coins were paid on the server, and the menu shows what is left.
+			Assert.Contains("Header/Coins: 175\n", alice.Do("click GameUI/HUD/QuitButton", "wait 2") + alice.Screen());
+			Assert.Equal(175, (int)bob.Send("GET", "users/username/alice_a")["currency"]);
 			Assert.Empty(alice.Exceptions());
 		}
 	}

@@ -6,7 +6,6 @@ using Xunit;
 /// <summary>The PROFILE tab's avatar, the SETTINGS page and the NEWS page with its unread mark.</summary>
 public class ProfileSettingsNewsTests
 {
-	const string Stats = "ProfilePage/StatsPage(Clone)/";
 	const string Settings = "SettingsPage/Table/";
 	const string Unread = "Tabs/News/Unread";
 
@@ -21,20 +20,20 @@ public class ProfileSettingsNewsTests
 			game.Start().Start();
 			game.Do("click Tabs/Profile", "type CreateAccount(Clone)/Email kid@example.com", "click CreateAccount(Clone)/SignIn",
 				"click ButtonsYesNo/Yes", "type LoginUsernamePanel/Nickname captain_kid", "click LoginUsernamePanel/CreateAccount");
-			Assert.Contains(Stats + "PlayerName: captain_kid", game.Screen());
-			Assert.Contains(Stats + "Avatar: avatar_sailor", game.Screen());
+			Assert.Contains("Header/PlayerName: captain_kid", game.Screen());
+			Assert.Contains("Header/Avatar: avatar_sailor", game.Screen());
 
 			game.Do("click StatsPage(Clone)/ChangeAvatar");
 			Assert.Contains("AvatarSelectDialog/Avatars/avatar_kraken/Icon: avatar_kraken", game.Screen());
 			game.Do("click Avatars/avatar_pirate");
 			string chosen = game.Screen();
 			Assert.DoesNotContain("dialog AvatarSelect", chosen);
-			Assert.Contains(Stats + "Avatar: avatar_pirate", chosen);
+			Assert.Contains("Header/Avatar: avatar_pirate", chosen);
 
 			game.Start().Do("click Tabs/Profile", "click StatsPage(Clone)/ChangeAvatar");
 			string next = game.Screen();
-			Assert.Contains(Stats + "Avatar: avatar_pirate", next);
 			Assert.Contains("Header/Avatar: avatar_pirate", next);
+			Assert.Contains("Header/PlayerName: captain_kid", next);
 			Assert.Contains("Avatars/avatar_pirate/Highlight", next);
 			Assert.DoesNotContain("Avatars/avatar_sailor/Highlight", next);
 			Assert.Empty(game.Exceptions());

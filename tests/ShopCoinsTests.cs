@@ -69,7 +69,7 @@ public class ShopCoinsTests
 
 			string screen = Register(game, "sailor@example.com", "sailor_1");
 			Assert.Contains(Box + "Description: Your offline purchases and coins have been synced with this account.", screen);
-			Assert.Contains("StatsPage(Clone)/Coins: 277\n", screen);
+			Assert.Contains("Header/Coins: 277\n", screen);
 			Assert.Equal(277, (int)Account(server, "sailor_1")["currency"]);
 			Assert.Equal(0, Currency.GetLocalCurrencyCount());
 

@@ -91,7 +91,7 @@ public static partial class MenuScene
 
 	// ---- header and tabs ----
 
-	/// <summary>The coins and avatar of the player, kept up to date by a ProfileDisplay.</summary>
+	/// <summary>The nickname, coins and avatar of the player, kept up to date by the menu's one ProfileDisplay.</summary>
 	static GameObject BuildHeader(GameObject menuObject)
 	{
 		GameObject header = SceneBuilder.Child(menuObject, "Header");

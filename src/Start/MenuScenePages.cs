@@ -61,17 +61,12 @@ public static partial class MenuScene
 		});
 	}
 
-	/// <summary>The signed-in profile: coins and avatar, and the account's buttons.</summary>
+	/// <summary>The signed-in profile: the account's buttons (the header shows its nickname, coins and avatar).</summary>
 	static GameObject StatsPagePrefab()
 	{
 		return Engine.Prefab(() =>
 		{
 			GameObject root = new GameObject("StatsPage");
-			ProfileDisplay display = root.AddComponent<ProfileDisplay>();
-			display.avatarIcon = TextureWidget(root, "Avatar");
-			display.labelPlayerName = SceneBuilder.Label(root, "PlayerName");
-			SceneBuilder.Sprite(root, "Coin", "coin");
-			display.labelCurrency = SceneBuilder.Label(root, "Coins");
 			SceneBuilder.Button<ShowDialogOnPress>(root, "ChangeAvatar", "CHANGE AVATAR").Type = Dialog.DialogType.AvatarSelect;
 			SceneBuilder.Button<ShowDialogOnPress>(root, "GetCoins", "GET COINS").Type = Dialog.DialogType.PurchaseCoins;
 			SceneBuilder.Button<MenuTransitionChangePassword>(root, "ChangePassword", "CHANGE PASSWORD");
