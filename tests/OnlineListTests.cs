@@ -61,7 +61,7 @@ public class OnlineListTests
 			OnlineTests.WaitFor(bobGame, OnlineTests.Waiting);
 			JsonNode rematch = alice.Send("GET", "games/")[0];
 			Assert.Equal("bobby_b alice_a 1", rematch["user1"] + " " + rematch["user2"] + " " + rematch["numTurns"]);
-			list = bobGame.Do("click GameUI/HUD/QuitButton", "wait 3") + bobGame.Screen();
+			list = bobGame.Do("click GameUI/Quit/QuitButton", "wait 3") + bobGame.Screen();
 			Assert.Equal("card_tab_their_turn alice_a overlay_invited", Card(list, "2_001_Active"));
 			Assert.Equal("card_tab_they_won alice_a overlay_loser overlay_winner", Card(list, "4_001_Finished"));
 			Assert.Contains("Header/Coins: " + (int)alice.Send("GET", "users/username/bobby_b")["currency"] + "\n", list);

@@ -84,7 +84,7 @@ public class OnlineTests
 			Assert.Equal(2, (int)sent["turns"][0]["index"]);
 			Assert.Equal(1, (int)sent["turns"][1]["index"]);
 			// The power's 25 coins were paid on the server, and the menu shows what is left.
-			Assert.Contains("Header/Coins: 175\n", alice.Do("click GameUI/HUD/QuitButton", "wait 2") + alice.Screen());
+			Assert.Contains("Header/Coins: 175\n", alice.Do("click GameUI/Quit/QuitButton", "wait 2") + alice.Screen());
 			Assert.Equal(175, (int)bob.Send("GET", "users/username/alice_a")["currency"]);
 			Assert.Empty(alice.Exceptions());
 		}
@@ -101,7 +101,7 @@ public class OnlineTests
 				"click FactionSelect/Confirm", "click PowerupSelect/Confirm");
 			Play(alice);
 			WaitFor(alice, Waiting);
-			alice.Do("click GameUI/HUD/QuitButton", "wait 2", "click GamesPanel/NewGame", "click NewGamePanel/Online",
+			alice.Do("click GameUI/Quit/QuitButton", "wait 2", "click GamesPanel/NewGame", "click NewGamePanel/Online",
 				"type NewOnlineGamePanel/Username bobby_b@example.com", "click NewOnlineGamePanel/Invite", "click FactionSelect/Confirm", "click PowerupSelect/Confirm");
 			Play(alice);
 			WaitFor(alice, Waiting);

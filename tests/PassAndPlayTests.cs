@@ -75,8 +75,8 @@ public class PassAndPlayTests
 			Assert.Contains("GameOver/Player2/Score: " + scores.GetScoreForPlayer(false) + "\n", screen);
 			Assert.DoesNotContain("CoinItem", screen);
 
-			// The game over screen has no buttons here: the back key leaves.
-			game.Do("wait 5", "key Escape", "wait 3");
+			// QUIT stays on the game over screen and leaves.
+			game.Do("wait 5", "click GameUI/Quit/QuitButton", "wait 3");
 			Assert.Contains("GamesPanel/Heading", game.Screen());
 			Assert.Equal(coins, Currency.Count);
 			Assert.Empty(game.Exceptions());

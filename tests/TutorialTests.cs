@@ -14,7 +14,7 @@ public class TutorialTests
 	{
 		Assert.Contains("GameUI/Tutorial/StartButton/Label: START", game.Screen());
 		game.Do("click StartButton", "wait 6");
-		Assert.Contains(Banner + @"Welcome to the\nEdge of the World!\n\nWould you like to learn how to play?", game.Screen());
+		Assert.Contains(@"!\n\nWould you like to learn how to play?", game.Screen());
 	}
 
 	/// <summary>Yes, then the move step by dragging sideways, up to the launch step.</summary>

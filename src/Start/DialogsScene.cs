@@ -189,7 +189,6 @@ public static class DialogsScene
 		GameObject panel = Panel(cameraObject, "AboutDialog", 820f, 640f);
 		AboutDialog about = panel.AddComponent<AboutDialog>();
 		Text(panel, "Title", "ABOUT", 0f, 270f, 44f);
-		Text(panel, "GameName", "EDGE OF THE WORLD", 0f, 190f, 36f);
 		about.buildLabel = Text(panel, "Build", "", 0f, 140f, 26f);
 		Button(panel, "Support", "SUPPORT", panel, "OnClickSupport", 0f, 60f);
 		Button(panel, "TwitterTellano", "@tellano", panel, "OnClickTwitterTellano", 0f, -20f);

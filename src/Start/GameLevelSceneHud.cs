@@ -30,7 +30,8 @@ public static partial class GameLevelScene
 		BuildPowerupButtons(hud.gameObject);
 		BuildTimingIndicator(hud.gameObject);
 		BuildRoundIntro(hud.gameObject);
-		GameObject quit = Button(hud.gameObject, "QuitButton", "QUIT", 440f, 250f, 120f, 56f);
+		// QUIT has a panel of its own, so it stays on screen when GameOver turns the HUD off.
+		GameObject quit = Button(Panel(ui, "Quit").gameObject, "QuitButton", "QUIT", 440f, 250f, 120f, 56f);
 		quit.AddComponent<LoadMainMenuOnPress>();
 		quit.AddComponent<BackButton>();
 		BuildWaitBanner(hud.gameObject);
@@ -332,7 +333,7 @@ public static partial class GameLevelScene
 		manager.mainUIPanel = hud;
 		manager.tutorialPanel = panel;
 
-		UISprite logo = Place(SceneBuilder.Sprite(root, "Logo", "logo_edge_of_the_world"), 0f, 150f, 1f);
+		UISprite logo = Place(SceneBuilder.Sprite(root, "Logo", "title_logo"), 0f, 150f, 1f);
 		logo.transform.localScale = new Vector3(600f, 260f, 1f);
 		manager.logo = logo;
 		manager.logoTween = Fade(logo.gameObject, Color.white, Color.clear, 1f);
