@@ -20,7 +20,7 @@ public class Server : MonoBehaviour
 	private const string PREFS_KEY_SESSION = "server_session";
 	private const string PREFS_KEY_LAST_READ_NEWS = "news_last_read";
 	private const string SESSION_COOKIE = "session";
-	private static readonly string[] COIN_CHANGING_PATHS = { "games/random", "games/create", "/accept", "/decline", "/finish", "/acknowledge" };
+	private static readonly string[] COIN_CHANGING_PATHS = { "games/random", "games/create", "/accept", "/decline", "/finish", "/acknowledge", "games/" };
 
 	public delegate void ServerResponse(string text, int status, bool timeout);
 	public delegate void SuccessDelegate();
@@ -112,7 +112,8 @@ public class Server : MonoBehaviour
 		if (callback != null)
 			callback(text, status, state == HTTP.RequestState.Timeout);
 
-		// The server changes the player's coins on these: the shown balance follows the account.
+		// The server changes the player's coins on these, and the games list shows what the other player's requests
+		// changed (a declined invitation's refund): the shown balance follows the account.
 		if (status == HTTP_OK && IsLoggedIn && Array.Exists(COIN_CHANGING_PATHS, p => path.EndsWith(p)))
 			Get("users/me", delegate(string user, int userStatus, bool userTimeout)
 			{

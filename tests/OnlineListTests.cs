@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Text.Json.Nodes;
-using System.Threading;
 using GameServer;
 using Xunit;
 
@@ -72,7 +71,7 @@ public class OnlineListTests
 	[Fact]
 	public void GamesWaitingOnThePlayerComeFirstFinishedOnesLastAndTheListRefreshes()
 	{
-		using (GameServerHost server = GameServerHost.Start(0))
+		using (GameServerHost server = GameServerHost.Start(0, new GameServerOptions { StartingCoins = 200 }))
 		using (GameHarness game = new GameHarness(server.BaseUrl))
 		{
 			Rival alice = new Rival(server, "alice_a", true);
@@ -90,22 +89,24 @@ public class OnlineListTests
 			r[4].Accept(won);
 			r[4].Turn(won, 1, 3, 0);
 			alice.Send("POST", "games/" + won + "/finish", "{\"winner\":0}");
-			Thread.Sleep(20);
-			r[5].Send("POST", "games/" + alice.Invite("ivan_i") + "/decline");
+			string paid = alice.Invite("ivan_i", "giant_hull", 30);
 
 			string list = OnlineTests.SignIn(game, "alice_a").Screen();
 			Assert.Equal("card_tab_your_turn fran_f overlay_invited", Card(list, "2_001_Active"));
 			Assert.Equal("card_tab_your_turn gina_g", Card(list, "2_002_Active"));
 			Assert.Equal("card_tab_your_turn erin_e", Card(list, "2_003_Active"));
-			Assert.Equal("card_tab_their_turn dave_d overlay_invited", Card(list, "2_004_Active"));
-			Assert.Equal("card_tab_declined ivan_i overlay_winner overlay_declined", Card(list, "4_001_Finished"));
-			Assert.Equal("card_tab_you_won hank_h overlay_winner overlay_loser", Card(list, "4_002_Finished"));
+			Assert.Equal("card_tab_their_turn dave_d overlay_invited", Card(list, "2_005_Active"));
+			Assert.Equal("card_tab_you_won hank_h overlay_winner overlay_loser", Card(list, "4_001_Finished"));
 			Assert.Contains("2_001_ActiveGame(Clone)/Avatar: avatar_sailor", list);
 
-			// Dave accepts and plays: the next refresh moves his game among hers to play.
+			// Dave accepts and plays, Ivan declines and her coins come back: the next refresh moves Dave's game among
+			// hers to play, Ivan's among the finished, and the header follows her account.
 			r[0].Accept(theirs);
 			r[0].Turn(theirs, 1, 0, 3);
+			r[5].Send("POST", "games/" + paid + "/decline");
 			list = game.Do("wait 11") + game.Screen();
+			Assert.Equal("card_tab_declined ivan_i overlay_winner overlay_declined", Card(list, "4_001_Finished"));
+			Assert.Contains("Header/Coins: " + (int)alice.Send("GET", "users/me")["currency"] + "\n", list);
 			Assert.Equal("card_tab_your_turn dave_d", Card(list, "2_003_Active"));
 			Assert.Equal("card_tab_your_turn erin_e", Card(list, "2_004_Active"));
 

@@ -160,9 +160,9 @@ sealed class Rival
 	}
 
 	/// <summary>Invites a player by nickname and takes the first turn, as the game does; the game's id.</summary>
-	public string Invite(string nick)
+	public string Invite(string nick, string powerup = "", int cost = 0)
 	{
-		string id = (string)Send("POST", "games/create", "{\"game\":{\"user2\":\"" + nick + "\",\"faction1\":\"starter\",\"skin1\":\"starter_red\",\"powerup1\":\"\"},\"cost\":0}")["_id"];
+		string id = (string)Send("POST", "games/create", "{\"game\":{\"user2\":\"" + nick + "\",\"faction1\":\"starter\",\"skin1\":\"starter_red\",\"powerup1\":\"" + powerup + "\"},\"cost\":" + cost + "}")["_id"];
 		Turn(id, 0, 0, 0);
 		return id;
 	}
