@@ -66,6 +66,8 @@ public class AreaEffectIndicator : MonoBehaviour
 		// adjust scale relative to size
 		this.areaEffectRenderer.transform.localScale = Vector3.one * (radius * 2 - 10);
 
+		// A fade-out still running would hide the indicator again once it ends.
+		this.StopAllCoroutines();
 		this.StartCoroutine(this.FadeInAreaEffect());
 	}
 

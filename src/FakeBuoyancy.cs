@@ -43,14 +43,19 @@ public class FakeBuoyancy : MonoBehaviour
 
 	#region MonoBehavior
 
-	private void OnEnable()
+	// Listens while disabled too, so placing the boat can turn the script back on.
+	private void Awake()
 	{
 		NotificationCenter.AddListener(OnBoatPlaced, NotificationType.OnBoatPlaced);
 	}
 	
-	private void OnDisable()
+	private void OnDestroy()
 	{
 		NotificationCenter.RemoveListener(OnBoatPlaced, NotificationType.OnBoatPlaced);
+	}
+	
+	private void OnDisable()
+	{
         Reset();
 	}
 

@@ -64,6 +64,7 @@ public static class GameInstanceLoader {
             // The game already on screen is returned at once without a server request.
             if (Game.IsOnlineGame && Game.OnlineGameInstance._id == gameId) {
                 TurnManager.instance.refreshGameImmediately = true; // hack way of ensuring the game has updated to the most recent turn first.
+                cachedCallback = callback;
                 LoadFinished(Game.OnlineGameInstance);
                 return;
             }

@@ -28,11 +28,11 @@ void Update()
 		}
 	}
 	
-	// Check for flick input
-	if(Input.touchCount > 0)
+	// Check for flick input; a frame with zero deltaTime gives no speed to measure.
+	if(Input.touchCount > 0 && Time.deltaTime > 0.0f)
 	{
 		var touch = Input.GetTouch(0);
-		// Screen pixels per second; a frame with zero deltaTime yields a non-finite value.
+		// Screen pixels per second.
 		var flickVelocity = touch.deltaPosition / Time.deltaTime;
 		var flickMag = flickVelocity.magnitude;
 		if(flickMag > FlickThresholdMin && flickVelocity.y > 0.0f )

@@ -31,8 +31,8 @@ public class MenuTransition : MonoBehaviour
     }
 	
 	/// <summary>
-	/// A failed refresh sends the user to the profile panel; success transitions directly, without
-	/// the subclass's DoTransition checks.
+	/// A failed refresh sends the user to the profile panel; success transitions through
+	/// DoTransition, with the subclass's checks.
 	/// </summary>
 	void OnLoginRequestComplete( string text, int status, bool timeout )
 	{
@@ -42,7 +42,7 @@ public class MenuTransition : MonoBehaviour
 		}
 		else
 		{
-			MainMenu.Transition( NextPanel );
+			DoTransition();
 		}
 	}
 	

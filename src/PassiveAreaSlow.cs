@@ -20,9 +20,9 @@ public class PassiveAreaSlow : PassiveAreaEffect {
 
 	protected override void CheckArea ()
 	{
-		// Only the launched boat is affected; between launches, or after it stops, nothing
-		// happens.
-		if (lastLaunchedBoat == null) {
+		// Only the launched boat is affected, and not when it is this boat; between launches, or
+		// after it stops, nothing happens.
+		if (lastLaunchedBoat == null || IsActiveBoat) {
 			return;
 		}
 

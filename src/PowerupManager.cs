@@ -167,7 +167,8 @@ public class PowerupManager : MonoBehaviour
 	
 	/// <summary>
 	/// Rebuilds only when player 2's powerup count differs from what faction 2 and settings call
-	/// for, e.g. a faction powerup plus a selected one should give 2.
+	/// for, as RecreatePowerups counts them: a known faction's passive and faction powerups plus a
+	/// selected one give 3.
 	/// </summary>
 	private void OnGameUpdated(Notification notify)
 	{
@@ -175,7 +176,8 @@ public class PowerupManager : MonoBehaviour
 		
 		int numMight = powerups.Count;
 		
-		int numShould = Game.Faction2.faction.powerup != null ? 1 : 0;
+		Faction faction2 = Game.Faction2.faction;
+		int numShould = (faction2 != null && !faction2.IsUnknownFaction) ? 2 : 0;
 		numShould += Game.CurrentSettings.powerup2 != null ? 1 : 0;
 
 		if (numMight != numShould)

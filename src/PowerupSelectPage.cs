@@ -70,6 +70,8 @@ public class PowerupSelectPage : MonoBehaviour
 		}
 		
 		PowerupDefinition newPowerup = (newConsumable != null ? newConsumable.powerup : null);
+		// Every path below reports or moves on, so the hide that follows is no cancel.
+		expectsTransition = true;
 		if (gameSettings.faction2 != null)
 		{	
 			gameSettings.powerup2 = newPowerup;

@@ -80,6 +80,7 @@ public class ReplayInterp : MonoBehaviour
         if (!hasStarted)
         // First time we're placed...don't do anything
         {
+            hasStarted = true;
             return;
         }
 

@@ -243,8 +243,7 @@ public class ServerGameInstance {
    * then by the last time something has happened with the game, most recent first
    */
   public static int SortByStatusThenDate(ServerGameInstance a, ServerGameInstance b) {
-    // Games differing in completed-and-acknowledged state return 0, so this comparer only orders
-    // within each group.
+    // Completed and acknowledged games go after all others.
     if (a.IsCompleteAndAcknowledged == b.IsCompleteAndAcknowledged) {
       if (!a.IsCompleteAndAcknowledged) {
         // games waiting on this user go first
@@ -261,7 +260,7 @@ public class ServerGameInstance {
       // same status, sort by recency, most recent first
       return b.LastActivity.CompareTo(a.LastActivity);
     }
-    return 0;
+    return a.IsCompleteAndAcknowledged ? 1 : -1;
   }
 
   /// <summary>
@@ -299,10 +298,8 @@ public class ServerGameInstance {
     parsedTurns.Reverse();
     
     // Union uses TurnData.Equals, so turns with an index already cached are dropped and existing
-    // entries win.
-    turns = turns != null ? turns.Union(parsedTurns).ToList() : parsedTurns;
-    // The list start is assumed to be its lowest index; a merged batch that lands before cached
-    // turns will fail the gap check below.
+    // entries win; the merge is sorted so an earlier batch goes before the cached turns.
+    turns = turns != null ? turns.Union(parsedTurns).OrderBy(turn => turn.index).ToList() : parsedTurns;
     realFirstIndex = turns != null && turns.Count > 0 ? turns[0].index : 0;
     
     // Basic consistency check, since this is a complicated algorithm in regards to how the data

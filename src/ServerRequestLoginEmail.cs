@@ -47,7 +47,7 @@ public class ServerRequestLoginEmail : ServerRequestOnPress {
 
     public static bool IsValidEmailSyntax(string text)
     {
-        Regex reg = new Regex(@"^[a-z0-9._%+-]+@[a-z0-9.-]+\.[a-z]{2,4}$", RegexOptions.IgnoreCase);
+        Regex reg = new Regex(@"^[a-z0-9._%+-]+@[a-z0-9.-]+\.[a-z]{2,}$", RegexOptions.IgnoreCase);
 
         return reg.IsMatch(text);
     }

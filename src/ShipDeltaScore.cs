@@ -103,6 +103,7 @@ public class ShipDeltaScore : MonoBehaviour {
         
         if (number != null) {
             ObjectPool.Release(number);
+            spawnedNumbers.Remove(number);
         }
     }
 }

@@ -34,7 +34,7 @@ public class TreasuresPageItem : MonoBehaviour
 		float labelWidth = labelHighlight.relativeSize.x;
 		// Places the coin 10 units left of the highlight label's left edge. For example, a label
 		// centred at x 100 with width 60 puts the coin at 100 - 30 - 10 = 60.
-		coinPos.x = labelHighlight.transform.position.x - labelWidth * 0.5f - 10;
+		coinPos.x = labelHighlight.transform.localPosition.x - labelWidth * 0.5f - 10;
 		coinSprite.transform.localPosition = coinPos;
 		UpdateButton();
 	}

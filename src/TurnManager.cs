@@ -864,6 +864,8 @@ public class TurnManager : MonoBehaviour {
         // -1 means no replay is running.
         this.replayTurnIndex = -1; // -1 == not in replay mode
         this.cachedTurnDatas.Clear();
+        this.redoPowerup = null;
+        this.cachedRedoData = string.Empty;
         this.firstPlayerThisRound = 0;
         this.numPerfectLaunchesP1 = 0;
     }

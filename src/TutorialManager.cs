@@ -133,6 +133,8 @@ public class TutorialManager : MonoBehaviour {
 
 	void OnPowerupActivated (Notification note)
 	{
+		// Stops a power step still waiting to pause, so it cannot pause after this unpauses.
+		StopAllCoroutines();
 		StartCoroutine(ShowPowerupActivatedTutorial());
 	}
 

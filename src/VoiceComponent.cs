@@ -27,6 +27,7 @@ public class VoiceComponent : MonoBehaviour
     }
 
     private bool isPlayingVoice;
+    private Coroutine voiceWait;
     private bool hasPlayedCollisionVoice;
 
     public float hitReactVoiceChance = 0.5f;
@@ -170,9 +171,11 @@ public class VoiceComponent : MonoBehaviour
         if (isPlayingVoice)
         {
             audio.Stop();
+            // The cut-off line's wait would clear the flag while this line still plays.
+            StopCoroutine(voiceWait);
         }
         float soundPlayLength = voice.PlayRandom(audio);
-        StartCoroutine(WaitForVoice(soundPlayLength));
+        voiceWait = StartCoroutine(WaitForVoice(soundPlayLength));
     }
 
     /// <summary>

@@ -22,7 +22,8 @@ public class AccountTests
 		{
 			// The first start plays the tutorial; the menu comes with the second.
 			game.Start().Start();
-			Assert.Contains(Box + "Description: The nickname you have entered doesn't appear to be valid.", Register(game, "first@example.com", "abc"));
+			// A top-level domain of any length passes as an address.
+			Assert.Contains(Box + "Description: The nickname you have entered doesn't appear to be valid.", Register(game, "first@example.museum", "abc"));
 			game.Do("click ButtonsOk/Ok", "type LoginUsernamePanel/Nickname cap tain_1!", "click LoginUsernamePanel/CreateAccount");
 			Assert.Contains("StatsPage(Clone)/SignOut", game.Screen());
 			Assert.Equal("captain_1", Server.localUser.username);

@@ -77,12 +77,24 @@ public class OnlineTests
 			WaitFor(alice, Replaying, 15);
 			string after = WaitFor(alice, "P2/Score: " + boat.score + "\n");
 			Assert.DoesNotContain(Waiting, after);
+			Powerup[] powers = TurnManager.instance.powerupManager.allButtons.Select(b => b.Powerup).ToArray();
 			Play(alice);
 			WaitFor(alice, Waiting);
 			sent = bob.Send("GET", "games/" + id + "/turns", "{\"numTurns\":2}");
 			Assert.Equal(3, (int)sent["numTurns"]);
 			Assert.Equal(2, (int)sent["turns"][0]["index"]);
 			Assert.Equal(1, (int)sent["turns"][1]["index"]);
+
+			// His next turn updates the game again: the powers are the same, not made anew.
+			TurnData hers = JsonHelper.ToObject<TurnData>(sent["turns"][0].ToJsonString());
+			TurnData.BoatData another = boat;
+			another.id = 202;
+			another.x -= 16f;
+			TurnData fourth = new TurnData { index = 3, launchData = first.launchData, p1Boats = hers.p1Boats, p2Boats = hers.p2Boats.Append(another).ToArray(), score1 = hers.score1, score2 = hers.score2 + another.score };
+			bob.Send("POST", "games/" + id + "/turns", JsonHelper.ToJson(new[] { fourth }));
+			WaitFor(alice, Replaying, 15);
+			WaitFor(alice, "P2/Score: " + fourth.score2 + "\n");
+			Assert.Equal(powers, TurnManager.instance.powerupManager.allButtons.Select(b => b.Powerup));
 			// The power's 25 coins were paid on the server, and the menu shows what is left.
 			Assert.Contains("Header/Coins: 175\n", alice.Do("click GameUI/Quit/QuitButton", "wait 2") + alice.Screen());
 			Assert.Equal(175, (int)bob.Send("GET", "users/username/alice_a")["currency"]);

@@ -65,29 +65,77 @@ public class PowerTests
 		}
 	}
 
+	/// <summary>Both players launch into the zones, then player 1 drives a ship off the water and takes it back with the second chance.</summary>
+	static void TakeBackALaunch(GameHarness game, System.Action afterPlayer2 = null)
+	{
+		game.Launch(110);
+		game.Launch(110);
+		afterPlayer2?.Invoke();
+		game.Do("wait 8");
+		game.Launch(160);
+		WaitAvailable(game, "P1Power3");
+		game.Do("click " + Buttons + "P1Power3", "wait 6");
+	}
+
 	[Fact]
 	public void SecondChanceTakesBackALaunchAndTheSamePlayerGoesAgain()
 	{
-		using (GameHarness game = StartMatch("starter", "second_chance"))
+		using (GameHarness game = StartMatch("starter", "second_chance", "starter", "giant_hull"))
 		{
-			game.Launch(110);
-			GameObject first = TurnManager.instance.lastSpawnedBoat;
-			game.Launch(110);
-			game.Do("wait 8");
-			Vector3 resting = first.transform.position;
-			game.Launch(160);
-			WaitAvailable(game, "P1Power3");
-			game.Do("click " + Buttons + "P1Power3", "wait 6");
+			GameObject first = null, giant = null;
+			Vector3 resting = Vector3.zero;
+			TakeBackALaunch(game, () =>
+			{
+				first = TurnManager.instance.boatManager.P1Boats[0];
+				giant = TurnManager.instance.lastSpawnedBoat;
+				WaitAvailable(game, "P2Power3");
+				game.Do("click " + Buttons + "P2Power3", "wait 8");
+				Assert.False(giant.GetComponentInChildren<FakeBuoyancy>().enabled);
+				resting = first.transform.position;
+			});
 			Assert.Equal(2, TurnManager.instance.turnIndex);
 			Assert.True(TurnManager.instance.IsPlayer1Turn);
 			Assert.True(TurnManager.instance.IsRedoTurn);
 			Assert.True((first.transform.position - resting).magnitude < 0.1f);
 			Assert.True(TurnManager.instance.lastSpawnedBoat.transform.position.magnitude < 0.1f);
+			// Placed again, the giant ship bobs on the water again.
+			Assert.True(giant.GetComponentInChildren<FakeBuoyancy>().enabled);
 			game.Launch(110);
 			game.Do("wait 12");
 			Assert.Equal(3, TurnManager.instance.turnIndex);
 			Assert.False(TurnManager.instance.IsRedoTurn);
 			Assert.Empty(game.Exceptions());
+		}
+	}
+
+	[Fact]
+	public void ALaunchLeftToTakeBackIsNotCarriedIntoTheNextMatch()
+	{
+		using (GameHarness game = StartMatch("starter", "second_chance"))
+		{
+			TakeBackALaunch(game);
+			Assert.True(TurnManager.instance.IsRedoTurn);
+			game.Do("click GameUI/Quit/QuitButton", "wait 3", "click GamesPanel/NewGame", "click NewGamePanel/TwoPlayer",
+				"click FactionSelect/Confirm", "click PowerupSelect/Confirm", "click FactionSelect/Confirm", "click PowerupSelect/Confirm");
+			Assert.False(TurnManager.instance.IsRedoTurn);
+			Assert.Empty(game.Exceptions());
+		}
+	}
+
+	[Fact]
+	public void AnAreaShownAgainWhileItFadesOutStaysShown()
+	{
+		using (GameHarness game = StartMatch("starter", "none"))
+		{
+			for (int i = 0; i < 40 && TurnManager.instance.lastSpawnedBoat == null; i++) game.Do("wait 0.5");
+			AreaEffectIndicator area = TurnManager.instance.lastSpawnedBoat.GetComponentInChildren<AreaEffectIndicator>();
+			area.Show(15f, Color.white, 0f);
+			game.Do("wait 2");
+			area.Hide();
+			game.Do("wait 0.5");
+			area.Show(15f, Color.white, 0f);
+			game.Do("wait 2");
+			Assert.True(area.areaEffectRenderer.enabled);
 		}
 	}
 

@@ -28,10 +28,10 @@ public class TutorialTests
 		Assert.Contains(Banner + "To launch, pull the ship back and let go when the two moving circles meet.", game.Screen());
 	}
 
-	/// <summary>Waits up to the given seconds for a text on screen.</summary>
-	static bool WaitFor(GameHarness game, string text, int seconds)
+	/// <summary>Waits up to the given seconds for a text on screen, looking every step seconds.</summary>
+	static bool WaitFor(GameHarness game, string text, int seconds, float step = 1f)
 	{
-		for (int i = 0; i < seconds && !game.Screen().Contains(text); i++) game.Do("wait 1");
+		for (float t = 0; t < seconds && !game.Screen().Contains(text); t += step) game.Do(string.Format(CultureInfo.InvariantCulture, "wait {0}", step));
 		return game.Screen().Contains(text);
 	}
 
@@ -46,10 +46,12 @@ public class TutorialTests
 			Assert.Equal(0, TurnManager.instance.turnIndex);
 
 			game.Launch(110);
-			Assert.True(WaitFor(game, PowerStep, 20));
+			Assert.True(WaitFor(game, PowerStep, 20, 0.1f));
 			Assert.DoesNotContain(TryAgain, game.Screen());
+			// Pressed at once, before the step's own pause: the game goes on unpaused.
 			game.Do("click P1Power2", "wait 2");
 			Assert.Contains(Banner + "Nice! Your ship is anchored in place!", game.Screen());
+			Assert.False(Game.Paused);
 			game.Do("click NextButton", "wait 2");
 			Assert.Contains(Banner + "Both your score and your opponent's score are displayed at the top.", game.Screen());
 			game.Do("click NextButton", "wait 2");

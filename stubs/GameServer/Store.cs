@@ -156,7 +156,7 @@ namespace GameServer
 	public class Store
 	{
 		const int TurnsPerRound = 8;
-		static readonly Regex EmailSyntax = new Regex(@"^[a-z0-9._%+-]+@[a-z0-9.-]+\.[a-z]{2,4}$", RegexOptions.IgnoreCase);
+		static readonly Regex EmailSyntax = new Regex(@"^[a-z0-9._%+-]+@[a-z0-9.-]+\.[a-z]{2,}$", RegexOptions.IgnoreCase);
 		static readonly Regex NicknameSyntax = new Regex(@"^[A-Za-z0-9_-]{4,14}$");
 
 		readonly GameServerOptions options;

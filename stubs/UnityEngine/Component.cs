@@ -74,5 +74,6 @@ namespace UnityEngine
 			return co;
 		}
 		public void StopAllCoroutines() { foreach (Coroutine c in coroutines.ToArray()) c.Stop(); }
+		public void StopCoroutine(Coroutine routine) { routine.Stop(); }
 	}
 }
