@@ -73,6 +73,7 @@ public class AreaEffectIndicator : MonoBehaviour
 
 	public void Hide ()
 	{
+		this.timeUntilHide = -1;
 		this.StartCoroutine(this.FadeOutAreaEffect());
 	}
 

@@ -18,13 +18,13 @@ public class BehaviorShipScale : BehaviorBoatModifier {
 
 	private IEnumerator SuperSizeIt (GameObject boat) {
 		float alpha = 0f;
-		// Scale goes from 1 to scale over scaleTime seconds; the last frame may stop just short of
-		// full scale.
+		// Scale goes from 1 to scale over scaleTime seconds, and ends at full scale.
 		while (alpha <= 1f) {
 			boat.transform.localScale = Vector3.one * Mathf.Lerp(1f, scale, alpha);
 			yield return null;
 			alpha += Time.deltaTime / scaleTime;
 		}
+		boat.transform.localScale = Vector3.one * scale;
 	}
 
 	protected override void StaticUnapplyModifier (GameObject boat) {

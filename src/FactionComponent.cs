@@ -51,9 +51,9 @@ public class FactionComponent : MonoBehaviour {
     public Material OverrideMaterial(Material newMat) {
         this.usingDefaultMaterial = false;
 
-        // Reading .material gives this renderer its own copy, so the texture can be carried over
-        // without touching other boats.
-        Material oldMat = this.boatRenderer.material;
+        // The texture is read from the shared material, since reading .material would make a copy
+        // that is never destroyed.
+        Material oldMat = this.boatRenderer.sharedMaterial;
         this.boatRenderer.material = newMat;
         this.boatRenderer.material.mainTexture = oldMat.mainTexture;
 

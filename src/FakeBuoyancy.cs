@@ -128,7 +128,7 @@ public class FakeBuoyancy : MonoBehaviour
     /// </summary>
     public void ApplyImpulse()
     {
-        if (springs.Count <= 0)
+        if (springs.Count < 2)
         {
             return;
         }

@@ -94,8 +94,8 @@ public class FireModeTimingIndicator : MonoBehaviour
     void OnReturnMainMenu(Notification note)
     {
         SetEnabled(false);
-        // Puts time back to normal in case the slow-motion coroutine was cut off by leaving the
-        // match.
+        // Stops the slow-motion coroutine, which disabling does not, and puts time back to normal.
+        StopAllCoroutines();
         Time.timeScale = 1.0f;
     }
 

@@ -32,9 +32,9 @@ public class FoamUpdate : MonoBehaviour
 
 	void Update()
 	{
-		// With timeScale 1, value stays in -1..1 and val01 in 0..1; e.g. value 0.5 gives val01
-		// 0.75.
-		float value = Mathf.Sin( Time.realtimeSinceStartup + timeOffset ) * timeScale;
+		// value stays in -1..1 and val01 in 0..1, at a speed set by timeScale; e.g. value 0.5 gives
+		// val01 0.75.
+		float value = Mathf.Sin( Time.realtimeSinceStartup * timeScale + timeOffset );
 		float val01 = value * 0.5f + 0.5f;
 		
 		texOffset.y = offsetMin + ( ( offsetMax - offsetMin ) * Utility.easeOutQuad( 0f, 1f, val01 ) );

@@ -95,6 +95,7 @@ public class FollowCamera : MonoBehaviour
 		initialTargetRotation = transform.rotation;
 		
 		realInterpPosDamping = interpPosDamping;
+		realInterpRotDamping = interpRotDamping;
 		
 		initialFOV = theCamera.fieldOfView;
 		targetFOV = initialFOV;

@@ -266,7 +266,7 @@ public class GameOver : MonoBehaviour
             confetti.SetActiveRecursively(false);
         }
 
-        bool hasCoinsToShow = gameType == Game.GameType.Online;
+        bool hasCoinsToShow = coinData != null;
 
         GameObject contentToDisable = (hasCoinsToShow) ? contentOffline : contentOnline;
         contentToDisable.SetActiveRecursively(false);

@@ -24,6 +24,7 @@ public static class JsonHelper {
 
                 if (reader.Token.ToString() == "Double" ||
                     reader.Token.ToString() == "Int" ||
+                    reader.Token.ToString() == "Long" ||
                     reader.Token.ToString() == "String" ||
                     reader.Token.ToString() == "Boolean" || 
                     reader.Token.ToString() == "Object")

@@ -39,7 +39,7 @@ void Update()
 		{
 			if( !bTracking )
 			{
-				Timer = 0.25f;
+				Timer = FlickTrackTime;
 				bTracking = true;
 			}
 

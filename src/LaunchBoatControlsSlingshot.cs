@@ -60,10 +60,10 @@ public class LaunchBoatControlsSlingshot : LaunchControlsComponent
 		NotificationCenter.PostNotification(notify);
 
 		if (fireMode == null) {
-			fireMode = new ControlModeFire();
+			fireMode = gameObject.AddComponent<ControlModeFire>();
 		}
 		if (placeMode == null) {
-			placeMode = new ControlModePlace();
+			placeMode = gameObject.AddComponent<ControlModePlace>();
 		}
 
 		SetCurrentMode(placeMode);

@@ -44,6 +44,7 @@ public class LaunchBoatVoice : MonoBehaviour
         }
         else if (replayLauncher != null)
         {
+            perfectLaunch = replayLauncher.WasPerfectLaunch;
             accuracy = replayLauncher.Accuracy;
         }
         else if (aiLaunch != null)

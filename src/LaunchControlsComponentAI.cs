@@ -61,8 +61,8 @@ public class LaunchControlsComponentAI : LaunchControlsComponent {
         // Force is applied before DoLaunch so the launch starts with the rolled error already set.
         forceComp.ApplyForce(this.accuracy);
 
-        // Launches from the pulled-back position, not the placement spot.
-        DoLaunch(parentTransform.position, targetDir, launchMag);
+        // Launches from the placement spot, as a player's launch does, not the pulled-back position.
+        DoLaunch(targetPlacement, targetDir, launchMag);
     }
 
     /// <summary>

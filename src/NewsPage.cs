@@ -86,8 +86,7 @@ public class NewsPage : MainNavPage
 	}
 	
 	/// <summary>
-	/// Entries past maxNewsItems are dropped. Items beyond the entry count are left as they were,
-	/// so a shorter list leaves earlier items showing.
+	/// Entries past maxNewsItems are dropped. Items beyond the entry count are hidden.
 	/// </summary>
 	private void LayoutNewsItems()
 	{
@@ -104,6 +103,8 @@ public class NewsPage : MainNavPage
 			// The second argument alternates per row, true for even indexes.
 			item.GetComponent<NewsMessage>().LayoutForNewsEntry(entry, i % 2 == 0);
 		}
+		for (int i=n; i<children.Count; i++)
+			EnableNewsItem(children[i], false);
 		
 		lastNewsItem = Server.LastNewsItem;
 		

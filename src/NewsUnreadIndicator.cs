@@ -10,8 +10,8 @@ public class NewsUnreadIndicator : MonoBehaviour {
     Server.onNewsReceived += OnNewsReceived;
     Server.onNewsRead += OnNewsRead;
     
-    // Hidden until a news event arrives, even if unread news already exists.
-    sprite.enabled = false;
+    // Shows news already received and unread.
+    UpdateState();
   }
   
   private void OnDestroy() {

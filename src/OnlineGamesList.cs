@@ -40,6 +40,11 @@ public class OnlineGamesList : MonoBehaviour
 		Server.onLoginStatusChange += OnLoginStatusChanged;
 	}
 	
+	private void OnDestroy()
+	{
+		Server.onLoginStatusChange -= OnLoginStatusChanged;
+	}
+	
 	void OnLoginStatusChanged ()
 	{
 		hasLoadedListForCurrentUser = false;

@@ -90,9 +90,9 @@ public class RateAppHelper {
     get {
       string firstLaunchString = PlayerPrefs.GetString(VersionFirstLaunchPrefsKey);
       if (!string.IsNullOrEmpty(firstLaunchString)) {
-        // The date is stored and parsed with DateTime's default string format, so it needs the
-        // same culture for both.
-        DateTime firstDate = DateTime.Parse(firstLaunchString);
+        // The date is stored and parsed in the invariant culture, so a change of the device's
+        // language or region does not change how it reads.
+        DateTime firstDate = DateTime.Parse(firstLaunchString, System.Globalization.CultureInfo.InvariantCulture);
         return DateTime.Now.Subtract(firstDate).TotalDays;
       } 
 
@@ -105,7 +105,7 @@ public class RateAppHelper {
     // always returns 0.
     if (!PlayerPrefs.HasKey(VersionFirstLaunchPrefsKey)) {
       var time = DateTime.Now;
-      PlayerPrefs.SetString(VersionFirstLaunchPrefsKey, time.ToString());
+      PlayerPrefs.SetString(VersionFirstLaunchPrefsKey, time.ToString(System.Globalization.CultureInfo.InvariantCulture));
       PlayerPrefs.Save();
     }
   }

@@ -103,6 +103,8 @@ public class ReplayInterp : MonoBehaviour
             // world before easing back.
             Vector3 newOffset = cachedTransform.InverseTransformDirection(posDiff);
             Quaternion newRot = cachedTransform.localRotation * Quaternion.Inverse(rotDiff);
+            // An easing still running would fight this one and snap the child when it ends.
+            StopAllCoroutines();
             StartCoroutine(InterpFromOffset(-newOffset, newRot));
         }
     }

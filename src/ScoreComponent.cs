@@ -137,12 +137,12 @@ public class ScoreComponent : MonoBehaviour {
             return bonusScore;
         }
         set {
-            bonusScore = value;
-            // The server total already includes the bonus, so it is taken off here to keep
-            // serverScore comparable with the volume-only score.
+            // The server total already includes the bonus, so a change of it is taken off here to
+            // keep serverScore comparable with the volume-only score.
             if (serverScoreSet) {
-                serverScore -= bonusScore;
+                serverScore -= value - bonusScore;
             }
+            bonusScore = value;
         }
     }
 

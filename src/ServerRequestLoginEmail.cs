@@ -40,7 +40,7 @@ public class ServerRequestLoginEmail : ServerRequestOnPress {
     /// </summary>
     public static char InputValidator(string currentText, char nextChar)
     {
-        Regex reg = new Regex(@"^[A-Z0-9._%+-@]$", RegexOptions.IgnoreCase);
+        Regex reg = new Regex(@"^[A-Z0-9._%+@-]$", RegexOptions.IgnoreCase);
 
         return reg.IsMatch(nextChar.ToString()) ? nextChar : '\0';
     }

@@ -71,7 +71,7 @@ public class ShipSelectPage : MonoBehaviour
 		Game.GameSettings gameSettings = factionSelectPage.GameSettings;
 		// The buy panel starts hidden and is shown only for a locked item.
 		buyPanel.enabled = false;
-		buyButton.collider.enabled = true;
+		buyButton.collider.enabled = false;
 		
 		Faction faction = SelectedSkin.faction;
 		

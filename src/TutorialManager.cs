@@ -90,6 +90,8 @@ public class TutorialManager : MonoBehaviour {
 
 	void OnReturnMainMenu (Notification notify)
 	{
+		// Steps still waiting would show banners and change the pause over the menu.
+		StopAllCoroutines();
 		mainUIPanel.enabled = true;
 		Game.Paused = false;
 		if (followCamera != null) followCamera.enabled = true;

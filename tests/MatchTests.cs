@@ -54,7 +54,7 @@ public class MatchTests
 			Assert.True(scores.ShouldEndGame);
 			Assert.Contains("GameUI/GameOver/Result: " + (scores.WinnerIndex == 0 ? "YOU WIN!" : "YOU LOST..."), game.Screen());
 
-			game.Do("wait 5", "click ContentOffline/MainMenuButton", "wait 2");
+			game.Do("wait 5", "click ContentOnline/SinglePlayerMainMenuButton", "wait 2");
 			Assert.InRange(Currency.Count, 25 + 10, 25 + 40 + 9 + 5 * 32);
 			game.Do("click Tabs/Profile");
 			Assert.Contains("ProfilePanel/Heading", game.Screen());

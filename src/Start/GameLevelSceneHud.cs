@@ -243,7 +243,8 @@ public static partial class GameLevelScene
 	/// <summary>
 	/// GameOver on its own panel (it turns the HUD panel off while it shows); its children are
 	/// hidden by its Awake and shown when the game ends: the result, both players, the win or lose
-	/// animation, and the online content (coins, rematch, quit) or the offline one (quit).
+	/// animation, and the coins content (coins, rematch, quit), which a game against the computer
+	/// shows too, or the offline one (pass-and-play, which leaves by QUIT).
 	/// </summary>
 	static void BuildGameOver(GameObject ui, UIPanel hud)
 	{
@@ -288,13 +289,13 @@ public static partial class GameLevelScene
 		gameOver.rematchButton = Button(online, "RematchButton", "REMATCH", -130f, -300f, 220f, 70f, root, "OnClickRematch");
 		gameOver.quitButtonOnline = Button(online, "MainMenuButton", "MAIN MENU", 130f, -300f, 220f, 70f);
 		gameOver.quitButtonOnline.AddComponent<LoadMainMenuOnPress>();
+		// A game against the computer shows its coins too, so its button sits with the coins.
+		gameOver.quitButtonSinglePlayer = Button(online, "SinglePlayerMainMenuButton", "MAIN MENU", 0f, -300f, 220f, 70f);
+		gameOver.quitButtonSinglePlayer.AddComponent<LoadMainMenuOnPress>();
 
 		GameObject offline = SceneBuilder.Child(root, "ContentOffline");
 		gameOver.contentOffline = offline;
 		gameOver.tweenStarterOffline = offline.AddComponent<TweenStarter>();
-		gameOver.quitButtonSinglePlayer = Button(offline, "MainMenuButton", "MAIN MENU", 0f, -250f, 220f, 70f);
-		gameOver.quitButtonSinglePlayer.AddComponent<LoadMainMenuOnPress>();
-		Fade(gameOver.quitButtonSinglePlayer.GetComponentInChildren<UISprite>().gameObject, Color.clear, Color.white, 0.5f);
 	}
 
 	static void GameOverSide(GameObject root, string name, float x, out UILabel player, out UILabel score, out UITextureInstanced icon, out UISprite overlay)
