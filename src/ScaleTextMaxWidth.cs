@@ -22,8 +22,8 @@ public class ScaleTextMaxWidth : MonoBehaviour {
 		// The label is measured again only when its text changes.
 		if (label.text != lastText)
 		{
-			// This is the width in parent units at the original scale. With maxWidth 1000 and a size of 1250, the scale
-			// becomes 0.8 of the original.
+			// This is the width in parent units at the original scale. With maxWidth 1000 and a size
+			// of 1250, the scale becomes 0.8 of the original.
 			float size = label.relativeSize.x * originalScale.x;
 			if (size > maxWidth)
 			{
