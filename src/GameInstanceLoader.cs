@@ -149,7 +149,7 @@ public static class GameInstanceLoader {
     
     static void OnLoginRequestComplete(string text, int status, bool timeout) {
         // If the login attempt failed, the game failed to load.
-        if(status != 200) {
+        if(status != Server.HTTP_OK) {
             LoadFailed();
             return;
         }
@@ -168,7 +168,7 @@ public static class GameInstanceLoader {
     static void OnGameRequestComplete(string text, int status, bool timeout) {
         StatusDialog.Close();
         // If request failed, show errors, trigger callback 
-        if ((status != 200)) {
+        if (status != Server.HTTP_OK) {
             // Failure is reported only when the message box closes, so the load counts as active
             // until then.
             MessageBox.Create("Error!", text, MessageBox.MessageBoxStyle.Ok, MessageBoxErrorCallback);
@@ -204,7 +204,7 @@ public static class GameInstanceLoader {
         StatusDialog.Close();
         
         // If request failed, show errors, trigger callback with failure status
-        if ((status != 200)) {
+        if (status != Server.HTTP_OK) {
             MessageBox.Create("Error!", text, MessageBox.MessageBoxStyle.Ok, MessageBoxErrorCallback);
             return;
         }
@@ -237,7 +237,7 @@ public static class GameInstanceLoader {
         StatusDialog.Close();
         
         // If request failed, show errors, trigger callback with failure status
-        if ((status != 200)) {
+        if (status != Server.HTTP_OK) {
             MessageBox.Create("Error!", text, MessageBox.MessageBoxStyle.Ok, MessageBoxErrorCallback);
             return;
         }
@@ -281,7 +281,7 @@ public static class GameInstanceLoader {
         StatusDialog.Close();
         
         // If request failed, show errors, trigger callback with failure status
-        if (status != 200) {
+        if (status != Server.HTTP_OK) {
             MessageBox.Create("Error!", text, MessageBox.MessageBoxStyle.Ok, MessageBoxAcceptErrorCallback);
             return;
         }

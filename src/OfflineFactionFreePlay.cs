@@ -213,7 +213,7 @@ public static class OfflineFactionFreePlay
 	private static void OnSyncRequestComplete(string text, int status, bool timeout)
 	{
 		// On failure or timeout the pending times are kept and resent on the next sync.
-		if (status == 200) {
+		if (status == Server.HTTP_OK) {
 			Server.ParseUserData(text, false);
 			
 			ClearUnconfirmedTimes();

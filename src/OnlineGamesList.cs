@@ -179,7 +179,7 @@ public class OnlineGamesList : MonoBehaviour
 	
 	void OnLoginRequestComplete (string text, int status, bool timeout)
 	{
-		if (status != 200)
+		if (status != Server.HTTP_OK)
 		{
 			isRefreshing = false;
 			
@@ -219,7 +219,7 @@ public class OnlineGamesList : MonoBehaviour
 			StatusDialog.Close();
 		}
 		
-		if (status != 200)
+		if (status != Server.HTTP_OK)
 		{
 			if (status != -1)
 			{

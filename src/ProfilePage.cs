@@ -50,7 +50,7 @@ public class ProfilePage : MainNavPage
 
 	void OnLoginRequestComplete (string text, int status, bool timeout)
 	{
-		if (status != 200)
+		if (status != Server.HTTP_OK)
 		{
 			// Any failed session refresh, including a timeout, shows the logged-out layout.
 			LayoutLoggedOut();

@@ -114,7 +114,7 @@ public abstract class PurchasableBaseDefinition : MonoBehaviour
 		
 		// On any status but 200 the error text is shown and the stored callback is kept, not
 		// called.
-		if (status != 200) {
+		if (status != Server.HTTP_OK) {
 			MessageBox.Create("Error!", text, MessageBox.MessageBoxStyle.Ok, null);
 			return;
 		}

@@ -47,7 +47,7 @@ public static class ServerGameInvite
 
 		// Any status other than 200, timeouts included, shows the response body. A 400 gets a
 		// failure prefix.
-		if (status != 200)
+		if (status != Server.HTTP_OK)
 		{
 			if (status == 400)
 			{

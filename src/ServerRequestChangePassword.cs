@@ -49,7 +49,7 @@ public class ServerRequestChangePassword : ServerRequestOnPress
 		StatusDialog.Close();
 	
 		// On failure the server's text is shown and the player stays on this panel.
-		if (status != 200)
+		if (status != Server.HTTP_OK)
 		{
 			MessageBox.Create("Error!", text, MessageBox.MessageBoxStyle.Ok);
 		}

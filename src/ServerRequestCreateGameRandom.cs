@@ -39,7 +39,7 @@ public class ServerRequestCreateGameRandom : ServerRequestOnPress
 
         // Any status other than 200 shows the server text. Closing the box returns to the games
         // list.
-        if (status != 200)
+        if (status != Server.HTTP_OK)
         {
             MessageBox.Create("Error!", text, MessageBox.MessageBoxStyle.Ok, MessageBoxCreateFailCallback);
             return;

@@ -84,7 +84,7 @@ public class ServerRequestCreateGameUsername : ServerRequestOnPress
     {
         StatusDialog.Close();
 
-        if (status != 200)
+        if (status != Server.HTTP_OK)
         {
             if(status == 404)
             {

@@ -17,7 +17,7 @@ public class ServerRequestForgotPassword : ServerRequestOnPress
     {
         StatusDialog.Close();
                 
-        if (status != 200)
+        if (status != Server.HTTP_OK)
         {
             MessageBox.Create("Error!", text, MessageBox.MessageBoxStyle.Ok, null);
             return;

@@ -56,7 +56,7 @@ public class ServerRequestLoginEmail : ServerRequestOnPress {
     {
         StatusDialog.Close();
 
-        if (status != 200)
+        if (status != Server.HTTP_OK)
         {
             // A 404 means no account uses this email. The user confirms before being sent to
             // registration.

@@ -23,7 +23,7 @@ public class ServerRequestLoginPassword : ServerRequestOnPress {
     private void OnRequestComplete(string text, int status, bool timeout)
     {
         // Only a 200 moves on. Other statuses leave the panel unchanged and show nothing here.
-        if (status == 200)
+        if (status == Server.HTTP_OK)
         {
             MainMenu.TransitionToGamesList();
         }

@@ -76,7 +76,7 @@ public class ServerRequestLoginUsername : ServerRequestOnPress {
         // Cleared whatever the status, so a failed attempt no longer counts as registering.
         isRegistering = false;
 
-        if (status != 200)
+        if (status != Server.HTTP_OK)
         {
             MessageBox.Create("Oops!", text, MessageBox.MessageBoxStyle.Ok, null);
             return;

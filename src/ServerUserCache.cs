@@ -46,7 +46,7 @@ public class ServerUserCache {
   private static void OnAvatarRequestComplete(string text, int status, bool timeout) {
     // On failure or timeout the cache is untouched and the stored callback is neither called nor
     // cleared.
-    if (status != 200) {
+    if (status != Server.HTTP_OK) {
       return;
     }
     

@@ -654,7 +654,7 @@ public class TurnManager : MonoBehaviour {
     void OnTurnSubmitRequestComplete(string text, int status, bool timeout) {
         StatusDialog.Close();
 
-        if (status != 200) {
+        if (status != Server.HTTP_OK) {
             text += "\n\nSelect RETRY to send the request again or CANCEL to go back to the games list without submitting the turn.";
             MessageBox.Create("Error!", text, MessageBox.MessageBoxStyle.RetryCancel, this.MessageBoxSubmitTurnErrorCallback);
         } else {
@@ -706,7 +706,7 @@ public class TurnManager : MonoBehaviour {
     void OnGameOverSubmitRequestComplete(string text, int status, bool timeout) {
         StatusDialog.Close();
 
-        if (status != 200) {
+        if (status != Server.HTTP_OK) {
             text += "\n\nSelect RETRY to send the request again or CANCEL to go back to the games list without finishing the game.";
             MessageBox.Create("Error!", text, MessageBox.MessageBoxStyle.RetryCancel, this.MessageBoxSubmitGameOverErrorCallback);
         } else {
@@ -745,7 +745,7 @@ public class TurnManager : MonoBehaviour {
     void OnAcknowledgeRequestComplete(string text, int status, bool timeout) {
         StatusDialog.Close();
 
-        if (status != 200) {
+        if (status != Server.HTTP_OK) {
             text += "\n\nSelect RETRY to send the request again or CANCEL to go back to the games list without finishing the game.";
             MessageBox.Create("Error!", text, MessageBox.MessageBoxStyle.RetryCancel, this.MessageBoxAcknowledgeErrorCallback);
         } else {
@@ -797,7 +797,7 @@ public class TurnManager : MonoBehaviour {
         // Set before the status check, so a waiting loop continues even when the request failed.
         serverRequestComplete = true;
 
-        if (status != 200) {
+        if (status != Server.HTTP_OK) {
             MessageBox.Create("Error!", text, MessageBox.MessageBoxStyle.Ok, this.MessageBoxErrorCallback);
         } else {
             ServerGameInstance game = JsonHelper.ToObject<ServerGameInstance>(text);
@@ -812,7 +812,7 @@ public class TurnManager : MonoBehaviour {
         serverRequestComplete = true;
         StatusDialog.Close();
 
-        if (status != 200) {
+        if (status != Server.HTTP_OK) {
             MessageBox.Create("Error!", text, MessageBox.MessageBoxStyle.Ok, this.MessageBoxErrorCallback);
         } else {
             Game.OnlineGameInstance.ParseTurnData(text);
