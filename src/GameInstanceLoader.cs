@@ -221,8 +221,7 @@ public static class GameInstanceLoader {
     }
     
     static void MessageBoxAcceptCallback (int option) {
-        // Option 0 is Yes in the YesNo box.
-        if (option == 0) { // Yes
+        if (option == (int)MessageBox.MessageBoxOption.Yes) {
             MainMenu.TransitionToFactionSelect(Game.GameType.Online, loadingGameInstance.OtherUser, Server.localUser.username, OnFactionSelected, loadingGameInstance);
         }
         else { // No - Decline game

@@ -160,16 +160,16 @@ public class MessageBox : DialogBase
 	
 	public void ClickedYes()
 	{
-		MessageBoxCallback(0);
+		MessageBoxCallback((int)MessageBoxOption.Yes);
 	}
 	
 	public void ClickedNo()
 	{
-		MessageBoxCallback(1);
+		MessageBoxCallback((int)MessageBoxOption.No);
 	}
 	
 	public void ClickedOk()
 	{
-		MessageBoxCallback(0);
+		MessageBoxCallback((int)MessageBoxOption.Ok);
 	}
 }

@@ -128,8 +128,7 @@ public class PowerupSelectPage : MonoBehaviour
 	
 	private void MessageBoxCoinsCallback(int option)
 	{
-		// yes selected
-		if (option == 0)
+		if (option == (int)MessageBox.MessageBoxOption.Yes)
 			Dialog.Show(Dialog.DialogType.PurchaseCoins);
 	}
 }

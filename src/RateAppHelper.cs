@@ -169,7 +169,7 @@ public class RateAppHelper {
     // store.
     HasUserRatedThisVerion = true;
     HasUserRatedAnyVerion = true;
-    if (option == 0) {  // Yes option.
+    if (option == (int)MessageBox.MessageBoxOption.Yes) {
       Application.OpenURL(RateAppLink);
     }
   }

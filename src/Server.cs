@@ -374,7 +374,7 @@ public class Server : MonoBehaviour
 			MessageBox.Create("Update Available", "A new version of the game is available. Would you like to update now?",
 				MessageBox.MessageBoxStyle.YesNo, delegate(int option)
 				{
-					if (option == (int)MessageBox.MBButton.Yes)
+					if (option == (int)MessageBox.MessageBoxOption.Yes)
 						Application.OpenURL(RateAppHelper.UpgradeAppLink);
 				});
 		}

@@ -83,8 +83,8 @@ public class ServerRequestLoginEmail : ServerRequestOnPress {
 
     private void ConfirmMessageBoxCallback(int option)
     {
-        // Option 0 is the confirming choice. Any other choice stays on the email panel.
-        if (option == 0)
+        // Yes is the confirming choice. Any other choice stays on the email panel.
+        if (option == (int)MessageBox.MessageBoxOption.Yes)
         {
             MainMenu.Transition(panelRegister);
         }

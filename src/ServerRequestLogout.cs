@@ -16,8 +16,8 @@ public class ServerRequestLogout : ServerRequestOnPress
 
     private void MessageBoxCallback(int option)
     {
-        // Option 0 confirms. The status dialog is closed on any response.
-        if (option == 0)
+        // Yes confirms. The status dialog is closed on any response.
+        if (option == (int)MessageBox.MessageBoxOption.Yes)
         {
             StatusDialog.Show("Signing Out...");
 

@@ -159,8 +159,7 @@ public class ShipSelectPage : MonoBehaviour
 	
 	private void MessageBoxSkinCallback(int option)
 	{
-		// yes selected
-		if (option == 0)
+		if (option == (int)MessageBox.MessageBoxOption.Yes)
 		{
 			// The selection is read again when the callback runs, so it may have changed while the
 			// dialog was open.

@@ -665,7 +665,7 @@ public class TurnManager : MonoBehaviour {
     }
 
     void MessageBoxSubmitTurnErrorCallback(int option) {
-        if (option == 0) {
+        if (option == (int)MessageBox.MessageBoxOption.Retry) {
             this.PostLastTurnsToServer();
         } else {
             Notification notify = new Notification(NotificationType.OnTurnSubmitError);
@@ -719,7 +719,7 @@ public class TurnManager : MonoBehaviour {
     }
 
     void MessageBoxSubmitGameOverErrorCallback(int option) {
-        if (option == 0) {
+        if (option == (int)MessageBox.MessageBoxOption.Retry) {
             this.PostGameOverToServer();
         } else {
             Game.HideGame(false);
@@ -763,7 +763,7 @@ public class TurnManager : MonoBehaviour {
     }
 
     void MessageBoxAcknowledgeErrorCallback(int option) {
-        if (option == 0) {
+        if (option == (int)MessageBox.MessageBoxOption.Retry) {
             this.PostAcknlowedgeGameOverToServer();
         } else {
             Game.HideGame(false);
