@@ -10,7 +10,7 @@ public class FactionList : GenericStaticList<FactionList, Faction> {
     public static Faction UnknownFaction {
         // Index 0 is reserved for the unknown faction and also serves as the fallback.
         get {
-            return Factions[0];
+            return Factions[Faction.UNKNOWN_FACTION];
         }
     }
 
@@ -62,7 +62,7 @@ public class Faction : PurchasableBaseDefinition
     public bool IsUnknownFaction {
         get {
             // Index is a linear search of the list, so this costs one scan per call.
-            return (this.Index == 0);
+            return (this.Index == UNKNOWN_FACTION);
         }
     }
 

@@ -21,10 +21,9 @@ public class NotificationCenter
 {
 	private static NotificationCenter instance;
 	/// <summary>
-	/// One delegate slot per NotificationType value; each type's integer value must be below 51 or
-	/// indexing throws.
+	/// One delegate slot per NotificationType value below TotalNotifications.
 	/// </summary>
-	private OnNotificationDelegate[] listeners = new OnNotificationDelegate[51];
+	private OnNotificationDelegate[] listeners = new OnNotificationDelegate[(int)NotificationType.TotalNotifications];
 
 	private static NotificationCenter Instance
 	{ 
