@@ -11,9 +11,9 @@ public class AnimationSpeed : MonoBehaviour
 	void Start ()
 	{
 		// setup an initial speed for all animations on this object
-		foreach (AnimationState i in animation)
+		foreach (AnimationState state in animation)
 		{
-			i.speed = speed;
+			state.speed = speed;
 		}
 	}
 }

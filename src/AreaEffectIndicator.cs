@@ -81,14 +81,14 @@ public class AreaEffectIndicator : MonoBehaviour
 	{
 		this.isActive = true;
 
-		Color areaEffectColor = this.areaEffectColor;
+		Color fadeColor = this.areaEffectColor;
 		this.areaEffectRenderer.enabled = true;
 
 		float alpha = 0;
 		while (alpha < 1)
 		{
-			areaEffectColor.a = alpha * this.areaEffectColor.a;
-			this.areaEffectRenderer.material.color = areaEffectColor;
+			fadeColor.a = alpha * this.areaEffectColor.a;
+			this.areaEffectRenderer.material.color = fadeColor;
 
 			yield return null;
 
@@ -101,13 +101,13 @@ public class AreaEffectIndicator : MonoBehaviour
 	{
 		this.isActive = false;
 
-		Color areaEffectColor = this.areaEffectColor;
+		Color fadeColor = this.areaEffectColor;
 
 		float alpha = 0;
 		while (alpha < 1)
 		{
-			areaEffectColor.a = (1 - alpha) * this.areaEffectColor.a;
-			this.areaEffectRenderer.material.color = areaEffectColor;
+			fadeColor.a = (1 - alpha) * this.areaEffectColor.a;
+			this.areaEffectRenderer.material.color = fadeColor;
 
 			yield return null;
 

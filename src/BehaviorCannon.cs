@@ -50,12 +50,12 @@ public class BehaviorCannon : BehaviorBoatModifier {
 			foreach (Vector3 orientation in particleFireRotations) {
 				// Each entry in particleFireRotations is a local offset from the boat's heading,
 				// so the effects turn with the boat.
-				Quaternion bonusRot = boat.transform.rotation;
-				bonusRot *= Quaternion.Euler(orientation);
+				Quaternion fireRotation = boat.transform.rotation;
+				fireRotation *= Quaternion.Euler(orientation);
 
-				Vector3 pos = boat.transform.position + spawnOffset + (bonusRot * Vector3.forward * 3f);
+				Vector3 pos = boat.transform.position + spawnOffset + (fireRotation * Vector3.forward * 3f);
 
-				GameObject.Instantiate(particlePrefab, pos, bonusRot);
+				GameObject.Instantiate(particlePrefab, pos, fireRotation);
 			}
 		}
 

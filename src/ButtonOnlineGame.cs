@@ -66,16 +66,16 @@ public class ButtonOnlineGame : MonoBehaviour {
       
       bool youWon = gameInstance.IsWinner;
       // The losing side's overlay names why it lost: declined beats resigned beats plain loss.
-      string overlayRightIfLoser = overlayLoser;
+      string loserOverlay = overlayLoser;
       if (gameInstance.WasDeclined) {
-        overlayRightIfLoser = overlayDeclined;
+        loserOverlay = overlayDeclined;
       }
       else if (gameInstance.resigned) {
-        overlayRightIfLoser = overlayResigned;
+        loserOverlay = overlayResigned;
       }
       
-      iconLeftOverlay.spriteName = youWon ? overlayWinner : overlayRightIfLoser;
-      iconRightOverlay.spriteName = youWon ? overlayRightIfLoser : overlayWinner;
+      iconLeftOverlay.spriteName = youWon ? overlayWinner : loserOverlay;
+      iconRightOverlay.spriteName = youWon ? loserOverlay : overlayWinner;
       iconLeftOverlay.MakePixelPerfect();
       iconRightOverlay.MakePixelPerfect();
     }

@@ -211,10 +211,10 @@ public class ControlModeFire : ControlMode {
 
 	public override void EndTouch (LaunchControlsComponent launchControls) {
 		EnableTrajectory(false);
-		float bUsedKeyboard = Time.time - startPullTime;
+		float pullDuration = Time.time - startPullTime;
 
 		// Don't launch if the boat hasn't been pulled back at all
-		if (PullDistBelowThreshold || bUsedKeyboard < pullTimeThreshold) {
+		if (PullDistBelowThreshold || pullDuration < pullTimeThreshold) {
 			(launchControls as LaunchBoatControlsSlingshot).SetCurrentMode((launchControls as LaunchBoatControlsSlingshot).placeMode);
 			return;
 		}

@@ -30,15 +30,15 @@ public class FactionComponent : MonoBehaviour {
 
     public void SetFaction(FactionSkinSelection faction) {
         this.factionSkin = faction;
-        GameObject obj = Instantiate(faction.skin.meshPrefab) as GameObject;
-        obj.transform.parent = this.meshParent;
-        obj.transform.localPosition = Vector3.zero;
-        obj.transform.localScale = Vector3.one;
-        obj.transform.localRotation = Quaternion.identity;
+        GameObject meshInstance = Instantiate(faction.skin.meshPrefab) as GameObject;
+        meshInstance.transform.parent = this.meshParent;
+        meshInstance.transform.localPosition = Vector3.zero;
+        meshInstance.transform.localScale = Vector3.one;
+        meshInstance.transform.localRotation = Quaternion.identity;
 
         // Uses the first renderer found, including inactive ones; the prefab must have at least
         // one.
-        this.boatRenderer = obj.GetComponentsInChildren<Renderer>(true)[0];
+        this.boatRenderer = meshInstance.GetComponentsInChildren<Renderer>(true)[0];
         this.ApplyDefaultMaterial();
     }
 

@@ -115,13 +115,13 @@ public class FactionSkinSelection
     public override int GetHashCode()
     {
         // get first part of hash code from faction index
-        int x = ( this.faction != null ? this.faction.Index : -1 );
+        int factionIndex = ( this.faction != null ? this.faction.Index : -1 );
 
         // get second part of hash code from skin index
-        int y = ( this.faction != null ? this.faction.skins.IndexOf( this.skin ) : -1 );
+        int skinIndex = ( this.faction != null ? this.faction.skins.IndexOf( this.skin ) : -1 );
 
         // resulting hash code is the XOR of the two indexes
-        return x ^ y;
+        return factionIndex ^ skinIndex;
     }
 
     #endregion

@@ -61,9 +61,9 @@ public class FakeBuoyancy : MonoBehaviour
 
 	private void OnBoatPlaced(Notification notify)
 	{
-		GameObject userInfo = notify.userInfo as GameObject;
+		GameObject placedBoat = notify.userInfo as GameObject;
         // If this boat wasn't just placed, ignore:
-        if (userInfo != theRigidBody.gameObject)
+        if (placedBoat != theRigidBody.gameObject)
         {
             return;
         }
@@ -160,9 +160,9 @@ public class FakeBuoyancy : MonoBehaviour
     {
         float offsetX = Mathf.Sin(pos.x + pos.z + Time.fixedTime * waveFrequencyX);
         float offsetZ = Mathf.Sin(pos.z + Time.fixedTime * waveFrequencyZ);
-        float wA = isOnWater ? waveAmplitude : waveAmplitudeOffEdge;
+        float amplitude = isOnWater ? waveAmplitude : waveAmplitudeOffEdge;
 
-        return (offsetX + offsetZ) * wA;
+        return (offsetX + offsetZ) * amplitude;
     }
 
 	void Update()

@@ -133,12 +133,12 @@ public class FireModeTimingIndicator : MonoBehaviour
             return;
 
         // The markers are hidden while the fire mode shows its move arrows.
-        bool showMoveArrows = !fireMode.ShouldShowMoveArrows;
-        if (colorSprites[0].enabled != showMoveArrows)
+        bool showMarkers = !fireMode.ShouldShowMoveArrows;
+        if (colorSprites[0].enabled != showMarkers)
         {
             foreach (UISprite sprite in indicatorSprites)
             {
-                sprite.enabled = showMoveArrows;
+                sprite.enabled = showMarkers;
             }
         }
 
@@ -279,7 +279,7 @@ public class FireModeTimingIndicator : MonoBehaviour
             yield return null;
             // Step divided by the time scale so the ease-back takes about one real second whatever
             // the current slow-down.
-            alpha += 1.0f * Time.deltaTime / Time.timeScale;
+            alpha += Time.deltaTime / Time.timeScale;
         }
 
         Time.timeScale = 1.0f;

@@ -33,14 +33,14 @@ public class LaunchBoatVoice : MonoBehaviour
         // Defaults to 1, the slow line, when no launch controller is found.
         float accuracy = 1f;
 
-        ControlModeFire module = GetComponentInChildren<ControlModeFire>();
+        ControlModeFire fireMode = GetComponentInChildren<ControlModeFire>();
         LaunchControlsComponentReplay replayLauncher = GetComponentInChildren<LaunchControlsComponentReplay>();
         LaunchControlsComponentAI aiLaunch = GetComponentInChildren<LaunchControlsComponentAI>();
 
-        if (module != null)
+        if (fireMode != null)
         {
-            perfectLaunch = module.WasPerfectLaunch;
-            accuracy = module.AbsTimingAlpha;
+            perfectLaunch = fireMode.WasPerfectLaunch;
+            accuracy = fireMode.AbsTimingAlpha;
         }
         else if (replayLauncher != null)
         {

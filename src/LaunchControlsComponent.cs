@@ -58,16 +58,16 @@ public class LaunchControlsComponent : MonoBehaviour
 	
 	public virtual void PopulateTurnLaunchData (TurnData turn) {
 		// Sideways offset of the launch centre from spawn, measured along the spawn right axis.
-		var launchAngle = Vector3.Dot(initRight, launchStartPos-initPos);
+		var launchPosition = Vector3.Dot(initRight, launchStartPos-initPos);
 
 		// store the delta angle from the initial front vector of the boat to the current launch vector
 		var launchDelta = Quaternion.FromToRotation(initDir, launchDir);
 		// Yaw only, in degrees from 0 to 360, so a slight left turn reads near 360.
-		var launchDys = launchDelta.eulerAngles.y;
+		var launchYaw = launchDelta.eulerAngles.y;
 
 		// calculate how far we dragged this boat during placement
 		var delta = launchReleasePos-initPos;
 
-		turn.SetLaunchData(launchMag, launchAngle, launchDys, delta);
+		turn.SetLaunchData(launchMag, launchPosition, launchYaw, delta);
 	}
 }

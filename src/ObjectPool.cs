@@ -147,8 +147,8 @@ public class ObjectPool : MonoBehaviour
 				continue;
 			}
 			
-			ObjectHadStartCalled hc = obj.GetComponent<ObjectHadStartCalled>();	
-			if (hc == null)
+			ObjectHadStartCalled startMarker = obj.GetComponent<ObjectHadStartCalled>();	
+			if (startMarker == null)
 			{
 				// First fetch: Unity calls Start() itself, so only mark the object.
 				obj.AddComponent<ObjectHadStartCalled>();	

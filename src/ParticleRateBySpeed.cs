@@ -35,10 +35,10 @@ public class ParticleRateBySpeed : MonoBehaviour
 
     public void OnBoatSpawn( Notification notify )
     {
-		GameObject gameObject = (GameObject)notify.userInfo;
+		GameObject boat = (GameObject)notify.userInfo;
 		
 		// These notifications come for every boat, so react only to this rigidbody's boat.
-		if( baseRigidBody.gameObject == gameObject )
+		if( baseRigidBody.gameObject == boat )
 		{
 			isActive = true;
 		}
@@ -46,9 +46,9 @@ public class ParticleRateBySpeed : MonoBehaviour
 	
     public void OnFall( Notification notify )
     {
-		GameObject gameObject = (GameObject)notify.userInfo;
+		GameObject boat = (GameObject)notify.userInfo;
 		
-		if( baseRigidBody.gameObject == gameObject )
+		if( baseRigidBody.gameObject == boat )
 		{
 			particleSystem.emissionRate = 0;
 			isActive = false;
@@ -61,13 +61,11 @@ public class ParticleRateBySpeed : MonoBehaviour
 		
 		Vector3 velocity = baseRigidBody.velocity;
 		velocity.y = 0;//NOTE: Ignore vertical velocity
-		// This is the horizontal speed itself, not its square, so the threshold of 2 below is in
-		// speed units.
-		float sqrSpeed = velocity.magnitude;
+		float speed = velocity.magnitude;
 		
 		// t is clamped to 0..1; with minSpeed 0 and maxSpeed 10, speed 5 gives t 0.5 and a rate of
 		// 5, plus up to ±rateVariance.
-		float t = Mathf.InverseLerp( minSpeed, maxSpeed, sqrSpeed );
+		float t = Mathf.InverseLerp( minSpeed, maxSpeed, speed );
 			
 		particleSystem.emissionRate = Mathf.Lerp( minRate, maxRate, t ) + Mathf.Sin( Time.time ) * rateVariance;
 		particleSystem.startSize = Mathf.Lerp( minSize, maxSize, t );
@@ -76,7 +74,7 @@ public class ParticleRateBySpeed : MonoBehaviour
 		
 		// At low speed, keep the object's own heading rather than turning to face a near-zero
 		// velocity.
-		if( sqrSpeed > 2 )
+		if( speed > 2 )
 		{
 			rotation = Quaternion.LookRotation( velocity.normalized, Vector3.up ).eulerAngles.y;
 		}

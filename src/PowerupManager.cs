@@ -126,41 +126,41 @@ public class PowerupManager : MonoBehaviour
 		
 		allPowerups.Clear();
 
-		List<PowerupDefinition> powerups = new List<PowerupDefinition>();
-		List<PowerupDefinition> powerups2 = new List<PowerupDefinition>();
+		List<PowerupDefinition> player1Powerups = new List<PowerupDefinition>();
+		List<PowerupDefinition> player2Powerups = new List<PowerupDefinition>();
 		
 		// add the passive powerup first - prioritize having the passive ability in CreatePowerup function
-		powerups.Add(Game.Faction1.faction.powerupPassive);
+		player1Powerups.Add(Game.Faction1.faction.powerupPassive);
 		
 		// add faction powerups (these are always first)
-		powerups.Add(Game.Faction1.faction.powerup);
+		player1Powerups.Add(Game.Faction1.faction.powerup);
 		
 		Faction faction2 = Game.Faction2.faction;
 		// An unknown second faction gets no faction powerups, only the selected one from settings.
 		if(faction2 != null && !faction2.IsUnknownFaction)
 		{	
 			// add the passive powerup first - prioritize having the passive ability in CreatePowerup function
-			powerups2.Add(faction2.powerupPassive);
+			player2Powerups.Add(faction2.powerupPassive);
 			
 			// add faction powerups (these are always first)
-			powerups2.Add(faction2.powerup);
+			player2Powerups.Add(faction2.powerup);
 		}
 		
 		// add selected powerups
 		if (Game.CurrentSettings.powerup1 != null)
 		{
-			powerups.Add(Game.CurrentSettings.powerup1);
+			player1Powerups.Add(Game.CurrentSettings.powerup1);
 		}
 		
 		if (Game.CurrentSettings.powerup2 != null)
 		{
-			powerups2.Add(Game.CurrentSettings.powerup2);
+			player2Powerups.Add(Game.CurrentSettings.powerup2);
 		}
 		
 		// Player 1's list is created first, so its powerups sit ahead of player 2's in
 		// allPowerups.
-		this.CreatePowerups(powerups, 0);
-		this.CreatePowerups(powerups2, 1);
+		this.CreatePowerups(player1Powerups, 0);
+		this.CreatePowerups(player2Powerups, 1);
 
 		this.ResetAllPowerups();
 	}
@@ -174,13 +174,13 @@ public class PowerupManager : MonoBehaviour
 	{
 		List<Powerup> powerups = this.allPowerups.FindAll(powerup => (powerup.playerIndex == 1));
 		
-		int numMight = powerups.Count;
+		int player2PowerupCount = powerups.Count;
 		
 		Faction faction2 = Game.Faction2.faction;
-		int numShould = (faction2 != null && !faction2.IsUnknownFaction) ? 2 : 0;
-		numShould += Game.CurrentSettings.powerup2 != null ? 1 : 0;
+		int expectedPlayer2PowerupCount = (faction2 != null && !faction2.IsUnknownFaction) ? 2 : 0;
+		expectedPlayer2PowerupCount += Game.CurrentSettings.powerup2 != null ? 1 : 0;
 
-		if (numMight != numShould)
+		if (player2PowerupCount != expectedPlayer2PowerupCount)
 		{
 			this.RecreatePowerups();
 		}
@@ -315,9 +315,9 @@ public class PowerupManager : MonoBehaviour
 	{
 		foreach (PowerupButton button in allButtons)
 		{
-			int thisIndex = button.player1 == true ? 0 : 1;
+			int buttonPlayerIndex = button.player1 == true ? 0 : 1;
 			
-			if (thisIndex == playerIndex && button.Powerup == null)
+			if (buttonPlayerIndex == playerIndex && button.Powerup == null)
 			{
 				return button;
 			}
@@ -402,16 +402,15 @@ public class PowerupManager : MonoBehaviour
 		int start = serverGameInstance.FirstParsedTurn;
 		for(int turnIndex = start; turnIndex < end; turnIndex++)
 		{
-			int thisTurnsIndex = turnIndex;
 			// Turn indices run across rounds, e.g. if MAX_TURNS_PER_ROUND is 10, turn 23 belongs
 			// to round 2.
-			int thisTurnsRound = thisTurnsIndex / TurnManager.MAX_TURNS_PER_ROUND;
+			int thisTurnsRound = turnIndex / TurnManager.MAX_TURNS_PER_ROUND;
 			if (thisTurnsRound != round)
 			{
 				continue;
 			}
 			
-			TurnData turnData = serverGameInstance.GetTurn(thisTurnsIndex);
+			TurnData turnData = serverGameInstance.GetTurn(turnIndex);
 			if (turnData == null)
 			{
 				continue;
@@ -419,7 +418,7 @@ public class PowerupManager : MonoBehaviour
 			
             if (string.IsNullOrEmpty(turnData.powerupData) == false)
             {
-				int playerIndex = TurnManager.ShouldBePlayer1Turn(thisTurnsIndex) ? 0 : 1;
+				int playerIndex = TurnManager.ShouldBePlayer1Turn(turnIndex) ? 0 : 1;
 				SyncPowerupToTurnState(playerIndex, turnData, false);
 			}
 		}

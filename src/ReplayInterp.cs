@@ -88,13 +88,13 @@ public class ReplayInterp : MonoBehaviour
         Quaternion rotDiff = cachedTransform.rotation * Quaternion.Inverse(lastRotation);
 
         float dist = posDiff.magnitude;
-        float power = Utility.NormalizeAngle(rotDiff.eulerAngles.y);
+        float yawDiff = Utility.NormalizeAngle(rotDiff.eulerAngles.y);
         // Jumps of maxInterpDistance or more snap; jumps under minInterpDistance ease only if
         // rotation differs by more than minInterpRot degrees.
         bool interp = dist < maxInterpDistance;
         if (dist < minInterpDistance)
         {
-            interp = Mathf.Abs(power) > minInterpRot;
+            interp = Mathf.Abs(yawDiff) > minInterpRot;
         }
 
         if (interp)

@@ -29,10 +29,10 @@ public class ScoreManager : MonoBehaviour
 
 	public int ScoreChangeThisRound {
 		get {
-			int scoreP1 = CalculateBoatDeltaScoresForPlayer(0);
-			int scoreP2 = CalculateBoatDeltaScoresForPlayer(1);
+			int deltaP1 = CalculateBoatDeltaScoresForPlayer(0);
+			int deltaP2 = CalculateBoatDeltaScoresForPlayer(1);
 			// Reports only the net swing, e.g. deltas of 5 and 3 give 2.
-			return Mathf.Abs(scoreP1 - scoreP2);
+			return Mathf.Abs(deltaP1 - deltaP2);
 		}
 	}
 
@@ -89,11 +89,11 @@ public class ScoreManager : MonoBehaviour
 
 	public void FinishTurn(TurnData turnData)
 	{
-		int scoreP1 = CalculateBoatDeltaScoresForPlayer(0);
-		int scoreP2 = CalculateBoatDeltaScoresForPlayer(1);
+		int deltaP1 = CalculateBoatDeltaScoresForPlayer(0);
+		int deltaP2 = CalculateBoatDeltaScoresForPlayer(1);
 
-		this.scoreP1 += scoreP1;
-		this.scoreP2 += scoreP2;
+		this.scoreP1 += deltaP1;
+		this.scoreP2 += deltaP2;
 
 		// Totals are overwritten from turnData when it is given, so the running sums above only
 		// stand when turnData is null.

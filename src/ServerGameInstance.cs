@@ -148,9 +148,9 @@ public class ServerGameInstance {
         return false;
       }
       else {
-        int idx = IsOwner ? 0 : 1;
-        bool theyAcknowledged = acknowledgedFinished == idx || acknowledgedFinished > 1;
-        return IsComplete && !theyAcknowledged;
+        int mySeat = IsOwner ? 0 : 1;
+        bool iAcknowledged = acknowledgedFinished == mySeat || acknowledgedFinished > 1;
+        return IsComplete && !iAcknowledged;
       }
     }
   }

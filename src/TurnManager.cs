@@ -547,14 +547,14 @@ public class TurnManager : MonoBehaviour {
             return 0;
         }
 
-        bool wasPlayer1 = this.firstPlayerThisRound == player;
+        bool wentFirst = this.firstPlayerThisRound == player;
         // Counts turns this player has used or is using: the turns already played, plus the one
         // launched now, plus one when this player went first, so integer division by 2 gives this
         // player's share. Example: turn 3, not launched, this player first gives (3 + 0 + 1) / 2 =
         // 2, so 2 of 4 boats are left.
         int turnsThisRound = this.TurnThisRound
             + (this.hasLaunched ? 1 : 0)
-            + (wasPlayer1 ? 1 : 0);
+            + (wentFirst ? 1 : 0);
         return TurnManager.NUM_BOATS_PER_PLAYER - (turnsThisRound / 2);
     }
 
@@ -727,13 +727,13 @@ public class TurnManager : MonoBehaviour {
     }
 
     IEnumerator SubmitAcknowledgeGameOverToServer() {
-        this.PostAcknlowedgeGameOverToServer();
+        this.PostAcknowledgeGameOverToServer();
         while (!this.serverRequestComplete) {
             yield return null;
         }
     }
 
-    void PostAcknlowedgeGameOverToServer() {
+    void PostAcknowledgeGameOverToServer() {
         this.serverRequestComplete = false;
 
         StatusDialog.Show("Finishing\nGame...");
@@ -764,7 +764,7 @@ public class TurnManager : MonoBehaviour {
 
     void MessageBoxAcknowledgeErrorCallback(int option) {
         if (option == (int)MessageBox.MessageBoxOption.Retry) {
-            this.PostAcknlowedgeGameOverToServer();
+            this.PostAcknowledgeGameOverToServer();
         } else {
             Game.HideGame(false);
         }
