@@ -89,8 +89,7 @@ public class CollisionDetect : MonoBehaviour
                 audio.PlayOneShot(collideSoundHeavyExtra, 1);
             }
             AudioClip clipToPlay = heavySound ? collideSoundHeavy : collideSound;
-            float volume = vol;
-            audio.PlayOneShot(clipToPlay, volume);
+            audio.PlayOneShot(clipToPlay, vol);
             // Set for other object:
             CollisionDetect otherDetect = collision.gameObject.GetComponent<CollisionDetect>();
             // Both boats are silenced for ignoreTimeAfterCollide so the contact bounce does not

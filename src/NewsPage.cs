@@ -97,7 +97,7 @@ public class NewsPage : MainNavPage
 		for (int i=0; i<n && i < maxNewsItems; i++)
 		{
 			NewsEntry entry = Server.newsEntries[i];
-			GameObject item = children[i].gameObject;
+			GameObject item = children[i];
 			
 			EnableNewsItem(item, true);
 			// The second argument alternates per row, true for even indexes.

@@ -47,25 +47,23 @@ public class RateAppHelper {
   }
 
   // Check to see if the user has rated before.
-  public static bool HasUserRatedThisVerion {
+  public static bool HasUserRatedThisVersion {
     get {
       // A missing key reads as 0, meaning not rated.
       return PlayerPrefs.GetInt(VersionRatedPrefsKey, 0) != 0;      
     }
     set {
-      int flag = value ? 1 : 0;
-      PlayerPrefs.SetInt(VersionRatedPrefsKey, flag);
+      PlayerPrefs.SetInt(VersionRatedPrefsKey, value ? 1 : 0);
       PlayerPrefs.Save();
     }
   }
 
-  public static bool HasUserRatedAnyVerion {
+  public static bool HasUserRatedAnyVersion {
     get {
       return PlayerPrefs.GetInt(AnyVersionRatedPrefsKey, 0) != 0;      
     }
     set {
-      int flag = value ? 1 : 0;
-      PlayerPrefs.SetInt(AnyVersionRatedPrefsKey, flag);
+      PlayerPrefs.SetInt(AnyVersionRatedPrefsKey, value ? 1 : 0);
       PlayerPrefs.Save();
     }
   }
@@ -118,10 +116,10 @@ public class RateAppHelper {
 
     // Don't show if user has rated.
     if (RequiresRatingPerVersion) {
-      if (HasUserRatedThisVerion) {
+      if (HasUserRatedThisVersion) {
         return false;
       }
-    } else if (HasUserRatedAnyVerion) {
+    } else if (HasUserRatedAnyVersion) {
       return false;
     }
 
@@ -148,7 +146,7 @@ public class RateAppHelper {
 
   private static void ShowPrompt() {
     // Players who rated an earlier version get the wording about updating.
-    if (!HasUserRatedAnyVerion) {
+    if (!HasUserRatedAnyVersion) {
       MessageBox.Create(
         "Ahoy!", 
         "Now that you've reached the Edge of the World, take a second and tell the world what it's like!\n\nRate the game?",
@@ -167,8 +165,8 @@ public class RateAppHelper {
   static void MessageBoxCallback(int option) {
     // Any button counts as rated, so the prompt is never shown again. Only option 0 opens the
     // store.
-    HasUserRatedThisVerion = true;
-    HasUserRatedAnyVerion = true;
+    HasUserRatedThisVersion = true;
+    HasUserRatedAnyVersion = true;
     if (option == (int)MessageBox.MessageBoxOption.Yes) {
       Application.OpenURL(RateAppLink);
     }

@@ -23,12 +23,10 @@ public class ServerVersionData {
   
   public bool HasShownUpgradeMessage {
     get {
-      bool hasShown = PlayerPrefs.GetInt(VersionPrefsKey, 0) != 0;
-      return hasShown;
+      return PlayerPrefs.GetInt(VersionPrefsKey, 0) != 0;
     }
     set {
-      int flag = value ? 1 : 0;
-      PlayerPrefs.SetInt(VersionPrefsKey, flag);
+      PlayerPrefs.SetInt(VersionPrefsKey, value ? 1 : 0);
       // Saved immediately so the flag survives an abrupt app exit.
       PlayerPrefs.Save();
     }
