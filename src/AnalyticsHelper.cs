@@ -167,15 +167,15 @@ public static class AnalyticsHelper
 		int  playerWinningScore = p1Win ? sm.GetScoreForPlayer(true) : sm.GetScoreForPlayer(false);
 		int  playerLosingScore  = p1Win ? sm.GetScoreForPlayer(false) : sm.GetScoreForPlayer(true);
 		
-		string f1 = Game.Faction1.faction.serializedName;
-		string f2 = Game.Faction2.faction.serializedName;
-		string p1 = Game.Powerup1 != null ? Game.Powerup1.name : "none";
-		string p2 = Game.Powerup2 != null ? Game.Powerup2.name : "none";
+		string faction1Name = Game.Faction1.faction.serializedName;
+		string faction2Name = Game.Faction2.faction.serializedName;
+		string powerup1Name = Game.Powerup1 != null ? Game.Powerup1.name : "none";
+		string powerup2Name = Game.Powerup2 != null ? Game.Powerup2.name : "none";
 		
-		string winFaction  = p1Win ? f1 : f2;
-		string loseFaction = p1Win ? f2 : f1;
-		string winPowerup  = p1Win ? p1 : p2;
-		string losePowerup = p1Win ? p2 : p1;
+		string winFaction  = p1Win ? faction1Name : faction2Name;
+		string loseFaction = p1Win ? faction2Name : faction1Name;
+		string winPowerup  = p1Win ? powerup1Name : powerup2Name;
+		string losePowerup = p1Win ? powerup2Name : powerup1Name;
 		
 		// If this was a single player win.
 		bool singlePlayerWin = Game.IsSinglePlayerGame && p1Win;

@@ -40,9 +40,9 @@ public class AutoDestroyChildren : MonoBehaviour
 		// it is being destroyed.
 		List<GameObject> garbageList = new List<GameObject>();
 
-		foreach (Transform go in this.transform)
+		foreach (Transform child in this.transform)
 		{
-			garbageList.Add(go.gameObject);
+			garbageList.Add(child.gameObject);
 		}
 
 		foreach (GameObject g in garbageList)

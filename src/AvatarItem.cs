@@ -68,7 +68,7 @@ public class AvatarItem : MonoBehaviour
 		}
 		else
 		{
-			ServerUpdateAvatar(avatarDefinition.KeyName);
+			SelectAvatar(avatarDefinition.KeyName);
 		}
 	}
 	
@@ -81,7 +81,7 @@ public class AvatarItem : MonoBehaviour
 	/// <summary>
 	/// Hides the picker, stores the key locally and refreshes the shown profile avatar.
 	/// </summary>
-	public static void ServerUpdateAvatar(string avatar)
+	public static void SelectAvatar(string avatar)
 	{
 		Dialog.Hide(Dialog.DialogType.AvatarSelect);
 		ProfileDisplay.SelectedAvatar = avatar;

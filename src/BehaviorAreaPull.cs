@@ -64,7 +64,7 @@ public class BehaviorAreaPull : BehaviorBoatModifier
 		BoatManager boatManager = TurnManager.instance.boatManager;
 		FactionComponent faction = boat.GetComponent<FactionComponent>();
 		// playerIndex 0 takes P1's boats; every other index takes P2's.
-		bool isPlayer = faction.playerIndex == 0;
-		return isPlayer ? boatManager.P1Boats : boatManager.P2Boats;
+		bool isPlayer1 = faction.playerIndex == 0;
+		return isPlayer1 ? boatManager.P1Boats : boatManager.P2Boats;
 	}
 }

@@ -383,12 +383,12 @@ public class BoatManager : MonoBehaviour
 		SyncBoatsToTurn(turnData.p2Boats, 1);
 	}
 
-	private void SyncBoatsToTurn(TurnData.BoatData[] turnData, int playerIndex)
+	private void SyncBoatsToTurn(TurnData.BoatData[] turnBoats, int playerIndex)
 	{
 		FactionSkinSelection faction = (playerIndex == 0) ? Game.Faction1 : Game.Faction2;
 
 		// Create or sync to boats from server data
-		foreach(TurnData.BoatData boatData in turnData) {
+		foreach(TurnData.BoatData boatData in turnBoats) {
 			GameObject localBoat = GetBoatById(boatData.id);
 			if (localBoat == null) {
 				// A boat missing locally is created with the saved id instead of the predicted
@@ -405,7 +405,7 @@ public class BoatManager : MonoBehaviour
 			int boatId = GetBoatId(boat);
 			// Boats absent from the turn data are collected first and released after the loop,
 			// since DestroyBoats edits boats[playerIndex].
-			if (!TurnData.HasBoatWithId(turnData, boatId)) {
+			if (!TurnData.HasBoatWithId(turnBoats, boatId)) {
 				boatsToDestroy.Add(boat);
 			}
 		}

@@ -17,7 +17,7 @@ public abstract class ControlMode : MonoBehaviour {
 	protected Vector3 FindIntersectPoint (Vector3 screenPos, float planeY) {
 		var ray = Camera.main.ScreenPointToRay(screenPos);
 		// A ray parallel to the plane divides by zero here and yields a non-finite point.
-		float num = -(Vector3.Dot(ray.origin, Vector3.up)-planeY) / Vector3.Dot(ray.direction, Vector3.up);
-		return ray.origin + (ray.direction * num);
+		float distance = -(Vector3.Dot(ray.origin, Vector3.up)-planeY) / Vector3.Dot(ray.direction, Vector3.up);
+		return ray.origin + (ray.direction * distance);
 	}
 }

@@ -38,7 +38,7 @@ public static class DeviceInfo
 		deviceInfo.resHeight = Screen.currentResolution.height;
 		deviceInfo.language = Application.systemLanguage.ToString();
 		deviceInfo.deviceModel = SystemInfo.deviceModel;
-		deviceInfo.processorType = CleanDescription(SystemInfo.processorType);;
+		deviceInfo.processorType = CleanDescription(SystemInfo.processorType);
 		deviceInfo.processorCount = SystemInfo.processorCount;
 		deviceInfo.graphicsDevice = CleanDescription(SystemInfo.graphicsDeviceName);
 		deviceInfo.graphicsDeviceVersion = SystemInfo.graphicsDeviceVersion;
@@ -49,11 +49,11 @@ public static class DeviceInfo
 		deviceInfo.platform = "Android";
 		
 		// Add version to platform descriptor.
-		string uDesc = SystemInfo.operatingSystem;
+		string osDescription = SystemInfo.operatingSystem;
 		// Takes the dotted version after "Android OS", for example "Android OS 4.4.2 / API-19"
 		// gives "4.4.2". If there is no match, the whole OS string is kept.
-		System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(uDesc, @"Android OS (([0-9]*\.?)*)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-		deviceInfo.platformVersion = m.Success ? m.Groups[1].Value : uDesc;
+		System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(osDescription, @"Android OS (([0-9]*\.?)*)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+		deviceInfo.platformVersion = m.Success ? m.Groups[1].Value : osDescription;
 		
 		return deviceInfo;
 	}

@@ -49,10 +49,10 @@ public class ForceComponent : MonoBehaviour
 
         if (forwardVel > ForwardVelocityThreshold)
         {
-            Vector3 vel = forceRight * forwardVel * ForceMultiplier;
+            Vector3 force = forceRight * forwardVel * ForceMultiplier;
             float tor = torque * forwardVel * ForceMultiplier * 0.25f;
 
-            rigidbody.AddForce(vel, ForceMode.Force);
+            rigidbody.AddForce(force, ForceMode.Force);
             rigidbody.AddTorque(0f, tor, 0f, ForceMode.Force);
         }
         else if (lastForwardVel > ForwardVelocityThreshold)

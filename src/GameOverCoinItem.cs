@@ -48,17 +48,17 @@ public class GameOverCoinItem : MonoBehaviour
 			{
 				// The total sums the three shown rows, then doubles with the doubler, e.g. earned
 				// 10, completion 20, bonus 5 gives 35, or 70 doubled.
-				int val = data.matchBonus + data.earned + data.completion;
+				int total = data.matchBonus + data.earned + data.completion;
 				if (data.doubleCoins)
 				{
-					val *= 2;
+					total *= 2;
 					descLabel.text = "TOTAL\n(+DOUBLER)";
 				}
 				else
 				{
 					descLabel.text = "TOTAL";
 				}
-				coinLabel.text = val.ToString();
+				coinLabel.text = total.ToString();
 			}
 			break;
 		}

@@ -19,7 +19,7 @@ public float MinRotation = -20.0f;
 public float MaxRotation = 20.0f;
 public float RotationSpeed = 1.0f;
 
-float Rotation = 0.5f;
+float RotationAlpha = 0.5f;
 
 bool bPullbackStarted;
 float PullbackTime;
@@ -29,7 +29,7 @@ public float pullbackAlpha { get { return PullbackAlpha; } }
 KeyCode TrackedKey;
 
 float RotationAngle;
-public float rotation { get { return Rotation; } }
+public float rotationAlpha { get { return RotationAlpha; } }
 
 public GameObject Trajectory;
 Transform TrajectoryTrans;
@@ -61,15 +61,15 @@ void Update()
 	else
 	{
 		// Track back and forth
-		Rotation += Time.deltaTime * RotationSpeed;
+		RotationAlpha += Time.deltaTime * RotationSpeed;
 		// Bounces the sweep at each end; with speed 1 a full sweep takes one second.
-		if(Rotation > 1.0f || Rotation < 0.0f)
+		if(RotationAlpha > 1.0f || RotationAlpha < 0.0f)
 		{
 			RotationSpeed = -RotationSpeed;
-			Rotation = Mathf.Clamp01(Rotation);
+			RotationAlpha = Mathf.Clamp01(RotationAlpha);
 		}
 
-		RotationAngle = Mathf.Lerp(MinRotation, MaxRotation, Rotation);
+		RotationAngle = Mathf.Lerp(MinRotation, MaxRotation, RotationAlpha);
 
 		if(Trajectory != null)
 		{
@@ -93,7 +93,7 @@ void Update()
 
 protected override void Start()
 {
-	Rotation = 0.5f;
+	RotationAlpha = 0.5f;
 
 	if(Trajectory != null)
 	{

@@ -70,7 +70,7 @@ public class NewsMessage : MonoBehaviour
         // tall as it needs.
         float backgroundSize = Mathf.Max(bodyHeight + 200.0f, minHeight);
 
-        float buttonHeight = backgroundSize * 0.5f;
+        float halfHeight = backgroundSize * 0.5f;
 
         Vector3 newSize = background.transform.localScale;
         newSize.y = backgroundSize;
@@ -78,8 +78,8 @@ public class NewsMessage : MonoBehaviour
 
         // Title sits 10 above the top edge and the timestamp 30 above the bottom edge of the
         // resized background.
-        RepositionObj(titleParent, buttonHeight + 10.0f);
-        RepositionObj(timeStamp.gameObject, -buttonHeight + 30.0f);
+        RepositionObj(titleParent, halfHeight + 10.0f);
+        RepositionObj(timeStamp.gameObject, -halfHeight + 30.0f);
     }
 
     private void RepositionObj(GameObject obj, float newY)

@@ -205,10 +205,10 @@ public class OnlineGamesList : MonoBehaviour
 		if (!hasLoadedListForCurrentUser)
 			StatusDialog.Show("Loading...");
 		
-        Server.Get("games/", OnSearchRequestComplete);
+        Server.Get("games/", OnGamesListRequestComplete);
 	}
 	
-    void OnSearchRequestComplete(string text, int status, bool timeout)
+    void OnGamesListRequestComplete(string text, int status, bool timeout)
 	{
 		// Cleared before any return so later refreshes can run.
 		isRefreshing = false;

@@ -52,11 +52,11 @@ public class PerformanceSettings : MonoBehaviour {
     // Anti-aliasing is set from the hardware level before the saved user choice is applied, so a
     // saved choice does not change it.
     SetAntiAliasing();
-    GetUserQualitySetting();
+    LoadUserQualitySetting();
     UpdateQualitySettings();
   }
 
-  void GetUserQualitySetting() {
+  void LoadUserQualitySetting() {
     if (PlayerPrefs.HasKey(PREFS_KEY_QUALITY)) {
       userSettingHighQuality = PlayerPrefs.GetInt(PREFS_KEY_QUALITY, 1) == 1;
       UpdateQualityBasedOnUserSetting(false);

@@ -95,8 +95,8 @@ public class ScoreComponent : MonoBehaviour {
         return false;
     }
 
-    private bool IsTouchingVolumeWithScore(int s) {
-        return touchingVolumes.Find(vol => vol.scoreValue == s) != null;
+    private bool IsTouchingVolumeWithScore(int score) {
+        return touchingVolumes.Find(vol => vol.scoreValue == score) != null;
     }
 
     void OnTriggerEnter(Collider other) {

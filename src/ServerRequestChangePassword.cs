@@ -34,11 +34,11 @@ public class ServerRequestChangePassword : ServerRequestOnPress
 		
 		StatusDialog.Show("Changing Password...");
 
-		object[] gameData = new object[]
+		object[] keyValuePairs = new object[]
 		{
 			"password", pwd1Text,
 		};
-		string data = JsonHelper.createFromArray(gameData);
+		string data = JsonHelper.createFromArray(keyValuePairs);
 	
 		// Only the first field is sent. At this point it equals the second.
 		Server.Post("users/password", data, OnRequestComplete);

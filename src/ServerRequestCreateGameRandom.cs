@@ -28,8 +28,8 @@ public class ServerRequestCreateGameRandom : ServerRequestOnPress
         string powerupName = settings.powerup1 != null ? settings.powerup1.name : string.Empty;
         // Keys and values alternate for JsonHelper.createFromArray, so keep them paired, e.g.
         // "cost", settings.cost.
-        object[] o = { "selectedFaction", settings.faction1.FactionId, "selectedSkin", settings.faction1.SkinId, "selectedPowerup", powerupName, "cost", settings.cost, "isFreePlay", settings.isFreePlay1 };
-        string json = JsonHelper.createFromArray(o);
+        object[] keyValuePairs = { "selectedFaction", settings.faction1.FactionId, "selectedSkin", settings.faction1.SkinId, "selectedPowerup", powerupName, "cost", settings.cost, "isFreePlay", settings.isFreePlay1 };
+        string json = JsonHelper.createFromArray(keyValuePairs);
         Server.Post("games/random", json, OnRequestComplete);
     }
 

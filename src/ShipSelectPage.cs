@@ -88,8 +88,8 @@ public class ShipSelectPage : MonoBehaviour
 		else
 		{
 			// A ship selected by the other player is never offered for purchase.
-			bool isArcticFaction = (gameSettings.faction1 != null && SelectedSkin == gameSettings.faction1);
-			if (!isArcticFaction && SelectedSkin.skin.IsLocked)
+			bool isOtherPlayersShip = (gameSettings.faction1 != null && SelectedSkin == gameSettings.faction1);
+			if (!isOtherPlayersShip && SelectedSkin.skin.IsLocked)
 			{
 				labelBuyTitle.text = "UNLOCK SHIP";
 				labelCost.text = Currency.FormatCurrencyCount(SelectedSkin.skin.Cost);

@@ -44,18 +44,18 @@ public class ShipsPage : MainNavPage
 			if (faction.IsUnknownFaction)
 				continue;
 			
-			GameObject obj = Instantiate(itemPrefab) as GameObject;
+			GameObject itemObject = Instantiate(itemPrefab) as GameObject;
 			
-			ShipsPageItem shipPageItem = obj.GetComponent<ShipsPageItem>();
+			ShipsPageItem shipPageItem = itemObject.GetComponent<ShipsPageItem>();
 			shipPageItem.LayoutForFaction(this, faction);
 			
 			shipsPageItems.Add( shipPageItem );
 			
 			// The two-digit index, e.g. "00" or "01", keeps the table in FactionList order.
-			obj.name = childIdx.ToString("00") + obj.name;
-			obj.transform.parent = table.transform;
-			obj.transform.localPosition = Vector3.zero;
-			obj.transform.localScale = Vector3.one;
+			itemObject.name = childIdx.ToString("00") + itemObject.name;
+			itemObject.transform.parent = table.transform;
+			itemObject.transform.localPosition = Vector3.zero;
+			itemObject.transform.localScale = Vector3.one;
 			
 			childIdx++;
 		}

@@ -37,15 +37,15 @@ public class ShipsPageItem : MonoBehaviour
 
 		// The faction must have both an active and a passive powerup assigned, or layout fails
 		// here.
-		PowerupDefinition po = faction.powerup;
-		labelPowerupActiveName.text = po.displayName;
-		labelPowerupActiveDesc.text = po.description;
-		powerupActiveIcon.SetTexture(po.icon);
+		PowerupDefinition activePowerup = faction.powerup;
+		labelPowerupActiveName.text = activePowerup.displayName;
+		labelPowerupActiveDesc.text = activePowerup.description;
+		powerupActiveIcon.SetTexture(activePowerup.icon);
 		
-		PowerupDefinition pp = faction.powerupPassive;
-		labelPowerupPassiveName.text = pp.displayName;
-		labelPowerupPassiveDesc.text = pp.description;
-		powerupPassiveIcon.SetTexture(pp.icon);
+		PowerupDefinition passivePowerup = faction.powerupPassive;
+		labelPowerupPassiveName.text = passivePowerup.displayName;
+		labelPowerupPassiveDesc.text = passivePowerup.description;
+		powerupPassiveIcon.SetTexture(passivePowerup.icon);
 
 		UpdateButton();
 	}

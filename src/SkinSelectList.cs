@@ -47,21 +47,21 @@ public class SkinSelectList : PreloadMonoBehaviour
 		
 			for (int i = 0; i < faction.skins.Count; i++)
 			{
-				GameObject go = (GameObject)GameObject.Instantiate(this.iconPrefab);
-				UITextureInstanced textureInstanced = go.GetComponent<UITextureInstanced>();
+				GameObject icon = (GameObject)GameObject.Instantiate(this.iconPrefab);
+				UITextureInstanced textureInstanced = icon.GetComponent<UITextureInstanced>();
 				textureInstanced.SetTexture(faction.skins[i].icon);
 				
-				FactionComponentUI comp = go.AddComponent<FactionComponentUI>();
-				comp.factionSkin.faction = faction;
-				comp.factionSkin.skin = faction.skins[i];
-				factionIcons.Add(comp);
+				FactionComponentUI factionIcon = icon.AddComponent<FactionComponentUI>();
+				factionIcon.factionSkin.faction = faction;
+				factionIcon.factionSkin.skin = faction.skins[i];
+				factionIcons.Add(factionIcon);
 				
-				go.transform.parent = this.iconScrollList.listParent.transform;
-				go.transform.localPosition = Vector3.zero;
+				icon.transform.parent = this.iconScrollList.listParent.transform;
+				icon.transform.localPosition = Vector3.zero;
 				
 				// Icons stay hidden until DelayedLayoutForFaction turns on the icons of one
 				// faction.
-				go.SetActiveRecursively(false);
+				icon.SetActiveRecursively(false);
 			}
 		}
 	}
@@ -167,9 +167,9 @@ public class SkinSelectList : PreloadMonoBehaviour
 		bool factionLocked = SelectedSkin.faction.IsLocked;
 		bool skinLocked = SelectedSkin.skin.IsLocked;
 		
-		bool locked = factionLocked || !skinLocked;
-		buyButton.SetActiveRecursively(!locked);
-		ownedLabel.enabled = locked;
+		bool hideBuyButton = factionLocked || !skinLocked;
+		buyButton.SetActiveRecursively(!hideBuyButton);
+		ownedLabel.enabled = hideBuyButton;
 		costLabel.text = Currency.FormatCurrencyCount(SelectedSkin.skin.Cost);
 		
 		if (factionLocked)

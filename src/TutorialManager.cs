@@ -57,7 +57,7 @@ public class TutorialManager : MonoBehaviour {
 		NotificationCenter.AddListener(OnTutorialLaunchComplete, NotificationType.OnTutorialLaunchComplete);
 	}
 
-	private void UnregisterForNotications ()
+	private void UnregisterForNotifications ()
 	{
 		// Guard makes repeated returns to the main menu harmless.
 		if (!registeredForNotifications) return;
@@ -84,8 +84,8 @@ public class TutorialManager : MonoBehaviour {
 	{
 		// disactivate all ui
 		tutorialPanel.enabled = false;
-		startButton.gameObject.SetActiveRecursively(false);
-		yesNoButtons.gameObject.SetActiveRecursively(false);
+		startButton.SetActiveRecursively(false);
+		yesNoButtons.SetActiveRecursively(false);
 	}
 
 	void OnReturnMainMenu (Notification notify)
@@ -98,7 +98,7 @@ public class TutorialManager : MonoBehaviour {
 
 		Disable();
 
-		UnregisterForNotications();
+		UnregisterForNotifications();
 	}
 
 	void OnBoatSpawn (Notification notify)
