@@ -1,4 +1,4 @@
-// Game class of its own (missing from the first commit): the power list of the match setup.
+// The power list of the match setup.
 using UnityEngine;
 using System.Collections.Generic;
 

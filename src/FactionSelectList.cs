@@ -1,4 +1,4 @@
-// Game class of its own (missing from the first commit): the captain and ship lists of the match setup.
+// The captain and ship lists of the match setup.
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Game class of its own (missing from the first commit): the captain and ship choice before a match.
+// The captain and ship choice before a match.
 using UnityEngine;
 using System.Collections.Generic;
 

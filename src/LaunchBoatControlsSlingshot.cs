@@ -125,7 +125,7 @@ public class LaunchBoatControlsSlingshot : LaunchControlsComponent
 
 			// A frame with no followed finger clears the toggle wait, so the next touch is handled
 			// normally.
-			waitingForRelease = false;;
+			waitingForRelease = false;
 			trackingTouchID = -1;
 		}
 

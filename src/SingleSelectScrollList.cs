@@ -1,4 +1,4 @@
-// Game class of its own (missing from the first commit): a scroll list with one selected item.
+// A scroll list with one selected item.
 using UnityEngine;
 using System.Collections.Generic;
 
